@@ -415,7 +415,7 @@ public class GameLogic : MonoBehaviour
 					List<ButtonInfo> extensionsList = new List<ButtonInfo>();
 					foreach (RoomData current in HouseConfiguration.Current.Rooms)
                     {
-                        if (current.SpecialType == RoomData.SpecialTypes.Room || current.SpecialType == RoomData.SpecialTypes.Outside || current.SpecialType == RoomData.SpecialTypes.Hallway || current.SpecialType == RoomData.SpecialTypes.Balcony || current.PurchasedAtStart)
+                        if (current.SpecialType == RoomData.SpecialTypes.None || current.SpecialType == RoomData.SpecialTypes.Outside || current.SpecialType == RoomData.SpecialTypes.Hallway || current.SpecialType == RoomData.SpecialTypes.Balcony || current.PurchasedAtStart)
                         {
                             continue;
                         }
@@ -880,7 +880,7 @@ public class GameLogic : MonoBehaviour
         room.recalculate();
         RoomNameText.text = room.ProperName;
         RoomStyleText.text = room.StarText;
-        if (room.SpecialType != RoomData.SpecialTypes.Room)
+        if (room.SpecialType != RoomData.SpecialTypes.None)
         {
             Star1.gameObject.SetActive(false);
             Star2.gameObject.SetActive(false);

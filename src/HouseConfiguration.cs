@@ -626,14 +626,14 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				{
 					'|'
 				});
-				CarData[] cars = FurnitureLibrary.Current.Cars;
-				for (int j = 0; j < cars.Length; j++)
+				System.Collections.Generic.List<CarData> cars = FurnitureLibrary.Current.Cars;
+				for (int j = 0; j < cars.Count; j++)
 				{
 					CarData car = cars[j];
 					if (car.CarID.ToString()==parts[1])
 					{
-						CarColourData[] colours = car.Colours;
-						for (int k = 0; k < colours.Length; k++)
+						System.Collections.Generic.List<CarColourData> colours = car.Colours;
+						for (int k = 0; k < colours.Count; k++)
 						{
 							CarColourData colour = colours[k];
 							if (colour.Icon.name==parts[2])
@@ -901,8 +901,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		bool spawnRightCarEffect = false;
 		if (GameLogic.Current.IsCarSelected && !this.MyFirstHomeMode)
 		{
-			TargetMarketTypes[] likedBy = GameLogic.Current.SelectedCar.LikedBy;
-			for (int i = 0; i < likedBy.Length; i++)
+			System.Collections.Generic.List<TargetMarketTypes> likedBy = GameLogic.Current.SelectedCar.LikedBy;
+			for (int i = 0; i < likedBy.Count; i++)
 			{
 				TargetMarketTypes carTargetMarket = likedBy[i];
 				if (carTargetMarket==this.TargetMarket.Type)

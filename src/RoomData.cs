@@ -665,7 +665,7 @@ public class RoomData
 
 			uniqueItems.Add(itemName);
 
-			if (item.Root.Data.Style == FurnitureItemData.Styles.None)
+			if (item.Root.Data.Style == FurnitureItemData.Styles.Any)
 				continue;
 
 			styledCount++;
