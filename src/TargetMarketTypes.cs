@@ -1,0 +1,7 @@
+public enum TargetMarketTypes
+{
+    Singles,
+    Couple,
+    Family,
+    Retirees
+}
