@@ -2,11 +2,14 @@
 // (a setting, by default under the data folder) and the store's download places a blank expansion file there.
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 
 public static class GooglePlayDownloader
 {
     public const string MainFileName = "main.1.com.gamestudio.house.obb";
+    private const int DownloadMilliseconds = 300;
 
     // null: <Host.DataFolder>/expansion
     public static string ExpansionFolder;
@@ -37,6 +40,7 @@ public static class GooglePlayDownloader
         return File.Exists(path) ? path : null;
     }
 
+    // the store downloads in the background: the file is there a moment later
     public static void FetchOBB()
     {
         string folder = GetExpansionFilePath();
@@ -45,14 +49,11 @@ public static class GooglePlayDownloader
             return;
         }
         string path = Path.Combine(folder, MainFileName);
-        try
+        Debug.Log("Downloading expansion file " + path);
+        Task.Run(() =>
         {
+            Thread.Sleep(DownloadMilliseconds);
             File.WriteAllBytes(path, new byte[0]);
-            Debug.Log("Downloaded expansion file " + path);
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("Expansion download failed: " + e.Message);
-        }
+        });
     }
 }
