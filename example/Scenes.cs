@@ -21,9 +21,10 @@ public static class Scenes
 
     // rooms of the house as x, y, width, length (grid cells); the upstairs floor starts at HouseConfiguration.UpstairsOffset
     static readonly int[][] MainRooms = { new[] { 1, 1, 4, 4 }, new[] { 5, 1, 4, 4 }, new[] { 1, 5, 4, 3 }, new[] { 5, 5, 4, 3 }, new[] { 101, 2, 6, 5 } };
-    static readonly int[][] ConversionRooms = { new[] { 1, 5, 2, 3 }, new[] { 3, 5, 2, 3 } };
     const int HallwayIndex = 3;
-    const int RoomCount = 10; // main rooms, carport, garage, deck, conversion rooms
+    // the converted house: the same rooms with the back room split into two bedrooms
+    static readonly int[][] ConversionRooms = { MainRooms[0], MainRooms[1], new[] { 1, 5, 2, 3 }, new[] { 3, 5, 2, 3 }, MainRooms[HallwayIndex], MainRooms[4] };
+    const int RoomCount = 14; // main rooms, carport, garage, deck, conversion rooms
 
     // ---- assets: shared by every scene, as Unity assets are ----
     static readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
@@ -700,7 +701,7 @@ public static class Scenes
         rooms.Add(deckRoom);
         foreach (int[] r in ConversionRooms)
         {
-            RoomData c = Room(r, S.None);
+            RoomData c = Room(r, r == MainRooms[HallwayIndex] ? S.Hallway : S.None);
             c.ConversionType = ConversionInfo.Conversions.Bedroom;
             rooms.Add(c);
         }
