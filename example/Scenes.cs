@@ -461,8 +461,6 @@ public static class Scenes
         logic.AudioFlooring = clips[8]; logic.AudioPainting = clips[9]; logic.AudioRotate = clips[10]; logic.AudioTrash = clips[11];
         logic.FloorShader = Shader.Find("Diffuse");
         logic.ForegroundShader = Shader.Find("Foreground");
-        logic.NormalColor = ColorBlock.defaultColorBlock;
-        logic.SelectedColor = ColorBlock.defaultColorBlock;
         logic.NumberGreenImage = Spr("_spr_number_green");
         logic.NumberNotGreenImage = Spr("_spr_number_grey");
         logic.ShopButtons = System.Array.ConvertAll(new[] { "Bathroom", "Bedroom", "Kitchen", "Laundry", "Lounge", "Garden", "Outdoor", "Floor", "Walls", "Extensions", "Car" },

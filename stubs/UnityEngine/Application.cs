@@ -68,7 +68,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Host.Output?.Invoke(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
     }
 
     // kept in <data folder>/prefs.txt; values are tagged i: (int) or s: (string)
@@ -164,12 +163,10 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
         public void Play()
         {
             if (!(clip is null)) Host.LastSound = clip.name;
-            isPlaying = true;
         }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
     }
 }

@@ -26,11 +26,9 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return !Host.Keys.Contains(key) && Engine.keysPrev.Contains(key); }
         public static bool GetMouseButton(int button) { return Engine.Button(Host.MouseButtons, button); }
         public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && !Engine.Button(Engine.mousePrev, button); }
-        public static bool GetMouseButtonUp(int button) { return !GetMouseButton(button) && Engine.Button(Engine.mousePrev, button); }
         public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? Engine.scroll : 0; }
         public static int touchCount { get { return Host.Touches.Count; } }
         public static Touch[] touches { get { return Host.Touches.ToArray(); } }
-        public static Touch GetTouch(int index) { return Host.Touches[index]; }
     }
 
     public static class Time

@@ -85,7 +85,6 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
         public static Quaternion Inverse(Quaternion q) { return From(N.Quaternion.Inverse(q.Num)); }
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return From(N.Quaternion.Lerp(a.Num, b.Num, Mathf.Clamp01(t))); }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return From(N.Quaternion.Slerp(a.Num, b.Num, Mathf.Clamp01(t))); }
         public static Quaternion operator *(Quaternion a, Quaternion b) { return From(a.Num * b.Num); }
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
@@ -184,7 +183,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white { get { return new Color(1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0); } }
         public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
     }
 

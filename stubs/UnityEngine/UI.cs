@@ -34,29 +34,11 @@ namespace UnityEngine.UI
         public Texture texture { get; set; }
     }
 
-    public struct ColorBlock
-    {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f };
-            }
-        }
-    }
+    public struct ColorBlock { }
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
     }
 
     public class Button : Selectable
