@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -56,13 +55,12 @@ public abstract class GameTest : IDisposable
         Run("frames 20");
     }
 
-    // runs frames until the level is loaded (the expansion download finishes in the background)
+    // runs frames until the level is loaded (the expansion download takes a few frames)
     protected static void WaitForLevel(string level)
     {
         for (int i = 0; i < 100 && Application.loadedLevelName != level; i++)
         {
             Run("frames 1");
-            Thread.Sleep(20);
         }
         Assert.Equal(level, Application.loadedLevelName);
     }

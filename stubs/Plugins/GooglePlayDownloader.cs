@@ -1,15 +1,14 @@
 // Stand-in for the Google Play expansion-file (OBB) downloader plug-in: the expansion folder is a local folder
-// (a setting, by default under the data folder) and the store's download places a blank expansion file there.
+// (a setting, by default under the data folder) and the store's download places a blank expansion file there a few frames later.
 using System;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 public static class GooglePlayDownloader
 {
     public const string MainFileName = "main.1.com.gamestudio.house.obb";
-    private const int DownloadMilliseconds = 300;
+    private const int DownloadChecks = 10;
+    private static int _checksLeft;
 
     // null: <Host.DataFolder>/expansion
     public static string ExpansionFolder;
@@ -37,10 +36,15 @@ public static class GooglePlayDownloader
             return null;
         }
         string path = Path.Combine(expansionFilePath, MainFileName);
+        if (_checksLeft > 0 && --_checksLeft == 0)
+        {
+            File.WriteAllBytes(path, new byte[0]);
+            Debug.Log("Downloaded expansion file " + path);
+        }
         return File.Exists(path) ? path : null;
     }
 
-    // the store downloads in the background: the file is there a moment later
+    // the store's download: the file is placed after a few checks (the loading screen checks once a frame)
     public static void FetchOBB()
     {
         string folder = GetExpansionFilePath();
@@ -48,12 +52,7 @@ public static class GooglePlayDownloader
         {
             return;
         }
-        string path = Path.Combine(folder, MainFileName);
-        Debug.Log("Downloading expansion file " + path);
-        Task.Run(() =>
-        {
-            Thread.Sleep(DownloadMilliseconds);
-            File.WriteAllBytes(path, new byte[0]);
-        });
+        Debug.Log("Downloading expansion file into " + folder);
+        _checksLeft = DownloadChecks;
     }
 }
