@@ -9,7 +9,7 @@ using T = RoomData.RoomTypes;
 
 // The rules the jobs rest on, run on the example's house and menu scenes.
 // Rooms of _scn_house_01: 0 (1,1 4x4, the challenge's couch at 2,2), 1 (5,1 4x4), 2 (1,5 4x3), 3 hallway (5,5 4x3),
-// 4 upstairs (101,2 6x5), 5 carport, 6 garage, 7 deck, 8 and 9 conversion rooms, 10 outside.
+// 4 upstairs (101,2 6x5), 5 carport, 6 garage, 7 deck, 8 to 13 the converted house (10 and 11 the split bedrooms), 14 outside.
 public class RuleTests : GameTest
 {
     const string House = "_scn_house_01";
