@@ -70,7 +70,7 @@ namespace UnityEngine
         public static void LogWarning(object message) { Log(message); }
     }
 
-    // kept in <data folder>/prefs.txt; values are tagged i: (int) or s: (string)
+    // kept in <data folder>/prefs.txt, written by Save; values are tagged i: (int) or s: (string)
     public static class PlayerPrefs
     {
         static Dictionary<string, string> data;
@@ -92,17 +92,18 @@ namespace UnityEngine
         internal static void Forget() { data = null; }
 
         static string Get(string key, string tag) { string v; return Data.TryGetValue(key, out v) && v.StartsWith(tag) ? v.Substring(2) : null; }
-        static void Set(string key, string value) { Data[key] = value; Save(); }
+        static void Set(string key, string value) { Data[key] = value; }
         public static int GetInt(string key, int defaultValue = 0) { string v = Get(key, "i:"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
         public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
         public static void SetString(string key, string value) { Set(key, "s:" + value); }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
+        public static void DeleteKey(string key) { Data.Remove(key); }
         public static void Save()
         {
+            string json = JsonSerializer.Serialize(Data);
             Directory.CreateDirectory(Host.DataFolder);
-            File.WriteAllText(Path.Combine(Host.DataFolder, "prefs.txt"), JsonSerializer.Serialize(Data));
+            File.WriteAllText(file, json);
         }
     }
 
@@ -134,7 +135,7 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool done;
-        string err, body;
+        string err;
 
         public WWW(string url, WWWForm form)
         {
@@ -143,7 +144,6 @@ namespace UnityEngine
                 try
                 {
                     HttpResponseMessage r = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-                    body = await r.Content.ReadAsStringAsync();
                     if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
                 }
                 catch (Exception e)
@@ -155,7 +155,6 @@ namespace UnityEngine
         }
         public bool isDone { get { return done; } }
         public string error { get { return done ? err : null; } }
-        public string text { get { return done ? body ?? "" : ""; } }
     }
 
     public class AudioClip : Object { }

@@ -77,17 +77,15 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform { get { return collider is null ? null : collider.transform; } }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        // the nearest hit
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
+            float nearest = float.PositiveInfinity;
             bool found = false;
             foreach (GameObject g in Engine.objects)
             {
@@ -96,9 +94,9 @@ namespace UnityEngine
                 {
                     Collider col = c as Collider;
                     float d;
-                    if (col is null || !col.enabled || !col.Hit(ray, out d) || d > maxDistance) continue;
-                    maxDistance = d;
-                    hitInfo = new RaycastHit { collider = col, point = ray.GetPoint(d), distance = d };
+                    if (col is null || !col.enabled || !col.Hit(ray, out d) || d > nearest) continue;
+                    nearest = d;
+                    hitInfo = new RaycastHit { collider = col };
                     found = true;
                 }
             }

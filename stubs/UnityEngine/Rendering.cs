@@ -25,7 +25,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material(string name) { this.name = name; }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             name = source.name; mainTexture = source.mainTexture; color = source.color;
@@ -150,11 +149,10 @@ namespace UnityEngine
     {
         bool custom;
         Matrix4x4 proj;
-        float? fixedAspect;
         public float fieldOfView { get; set; } = 60;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000;
-        public float aspect { get { return fixedAspect ?? (float)Screen.width / Screen.height; } set { fixedAspect = value; } }
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
         public Matrix4x4 projectionMatrix
         {
             get { return custom ? proj : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); }
