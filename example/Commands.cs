@@ -182,13 +182,16 @@ public static class Commands
         Step();
     }
 
-    // touches are mirrored to the left mouse button and position, as Unity does on a touch screen
+    // touches are mirrored to the left mouse button and position, as Unity does on a touch screen;
+    // fingers are held for a second, still frame, as no touch on a real screen is shorter
     static void Touch(string[] w)
     {
         if (w.Length < 3)
         {
-            Host.Touches = new List<UnityEngine.Touch>();
+            // the lift frame keeps the touches with the button up; they are gone the frame after
             Host.MouseButtons[0] = false;
+            Step();
+            Host.Touches = new List<UnityEngine.Touch>();
             Step();
             return;
         }
@@ -205,6 +208,7 @@ public static class Commands
         Host.MouseButtons[0] = true;
         Step();
         Host.Touches = touches.Select(t => new UnityEngine.Touch { fingerId = t.fingerId, position = t.position }).ToList();
+        Step();
     }
 
     // ---- buttons, components, texts ----

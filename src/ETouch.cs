@@ -6,6 +6,7 @@ public static class ETouch
     public static float AngleDelta;
 
     private static bool hasPoints;
+    private static int pointsFrame;
     private static Vector3 point1;
     private static Vector3 point2;
 
@@ -14,7 +15,7 @@ public static class ETouch
         ZoomDelta = 0f;
         AngleDelta = 0f;
         Vector3 p1, p2;
-        if (!hasPoints || !GroundPoints(cam, ground, out p1, out p2))
+        if (!hasPoints || pointsFrame != Time.frameCount - 1 || !GroundPoints(cam, ground, out p1, out p2))
         {
             return;
         }
@@ -25,6 +26,7 @@ public static class ETouch
     public static void SetNewPoints(Camera cam, Plane ground)
     {
         hasPoints = GroundPoints(cam, ground, out point1, out point2);
+        pointsFrame = Time.frameCount;
     }
 
     private static bool GroundPoints(Camera cam, Plane ground, out Vector3 p1, out Vector3 p2)

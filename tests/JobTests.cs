@@ -308,6 +308,9 @@ public class JobTests : GameTest
         Assert.True(zoom.localPosition.magnitude < distance - 1);
         Run("touch 500 300 780 420", "touch none");
         Assert.NotEqual(heading, pivot.eulerAngles.y);
+        heading = pivot.eulerAngles.y;
+        Run("touch 300 200 900 500");
+        Assert.Equal(heading, pivot.eulerAngles.y);
     }
 
     [Fact]

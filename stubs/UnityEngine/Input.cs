@@ -35,6 +35,7 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return Host.DeltaTime; } }
         public static float time { get { return Engine.time; } }
+        public static int frameCount { get { return Engine.frame; } }
     }
 
     public static class Screen
