@@ -596,9 +596,9 @@ public static class Scenes
         g.NumberCarGameObject = Number("NumberCar", marketing, 100);
         g.MyHomePanel = UI("MyHomePanel", value, 180, 40, 380, 300);
         Label("Text", g.MyHomePanel.transform, 0, 0, 340, 200, "Your own home: decorate it as you like.");
-        g.HomeValueAuctionButton = Btn("Auction Button", value, 200, -220, 200, 70, "Auction", g.OnHomeValueAuctionClicked);
-        g.HomeValueNotYetButton = Btn("Not Yet Button", value, 0, -220, 200, 70, "Not Yet", g.OnHomeValueNotYetClicked);
-        g.HomeValueGoButton = Btn("Go Button", value, 200, -220, 200, 70, "Start Auction", g.OnHomeValueGoClicked);
+        g.HomeValueAuctionButton = Btn("Auction Button", marketing, 20, -260, 200, 70, "Auction", g.OnHomeValueAuctionClicked);
+        g.HomeValueNotYetButton = Btn("Not Yet Button", marketing, -180, -260, 200, 70, "Not Yet", g.OnHomeValueNotYetClicked);
+        g.HomeValueGoButton = Btn("Go Button", marketing, 20, -260, 200, 70, "Start Auction", g.OnHomeValueGoClicked);
         Btn("Close Button", value, -300, -220, 150, 70, "Close", g.OnHomeValueClosedClick);
 
         // presenter, bottom left

@@ -451,7 +451,7 @@ public class GameLogic : MonoBehaviour
                                         }
                                         if (!thisroom.GetEnabled() && !CanAddOwedAmount(thisroom.ExtensionCost - costDelta))
                                         {
-                                            CharacterLibrary.Current.TriggerEvent(CharacterEvent.OtherEvents.OutOfMoney, true, Functions.UncamelCase(thisroom.RoomType.ToString()));
+                                            CharacterLibrary.Current.TriggerEvent(CharacterEvent.OtherEvents.OutOfMoney, true, thisroom.ProperName);
                                             return;
                                         }
 
