@@ -198,13 +198,13 @@ public static class Commands
             Vector2 p = new Vector2(F(w[i]), F(w[i + 1]));
             int id = touches.Count;
             Vector2 delta = Host.Touches.Count > id ? p - Host.Touches[id].position : Vector2.zero;
-            touches.Add(new UnityEngine.Touch { fingerId = id, position = p, deltaPosition = delta });
+            touches.Add(new UnityEngine.Touch { position = p, deltaPosition = delta });
         }
         Host.Touches = touches;
         Mouse(touches[0].position.x, touches[0].position.y);
         Host.MouseButtons[0] = true;
         Step();
-        Host.Touches = touches.Select(t => new UnityEngine.Touch { fingerId = t.fingerId, position = t.position }).ToList();
+        Host.Touches = touches.Select(t => new UnityEngine.Touch { position = t.position }).ToList();
     }
 
     // ---- buttons, components, texts ----
@@ -305,18 +305,7 @@ public static class Commands
         if (t == typeof(bool)) return bool.Parse(s);
         if (t == typeof(int)) return int.Parse(s, CultureInfo.InvariantCulture);
         if (t == typeof(float)) return F(s);
-        if (t == typeof(Vector2) || t == typeof(Vector3))
-        {
-            float[] v = s.Split(',').Select(F).ToArray();
-            return t == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
-        }
-        if (t == typeof(GameObject)) return Find(s) ?? throw new ArgumentException("no object " + s);
-        if (typeof(Component).IsAssignableFrom(t))
-        {
-            GameObject g = Find(s);
-            return (g == null ? null : g.GetComponent(t)) ?? throw new ArgumentException("no " + t.Name + " on " + s);
-        }
-        if (typeof(Material).IsAssignableFrom(t) || typeof(Texture).IsAssignableFrom(t))
+        if (typeof(Material).IsAssignableFrom(t))
         {
             List<Material> mats = new List<Material>();
             if (FurnitureLibrary.Current != null)
@@ -326,7 +315,7 @@ public static class Commands
             }
             foreach (GameObject g in Host.Objects)
                 if (g.renderer != null) mats.AddRange(g.renderer.sharedMaterials);
-            object found = t == typeof(Material) ? mats.FirstOrDefault(m => m != null && m.name == s) : (object)mats.Select(m => m == null ? null : m.mainTexture).FirstOrDefault(x => x != null && x.name == s);
+            object found = mats.FirstOrDefault(m => m != null && m.name == s);
             return found ?? throw new ArgumentException("no " + t.Name + " " + s);
         }
         throw new ArgumentException("can't make a " + t.Name);

@@ -13,11 +13,7 @@ public static class Program
         Host.DataFolder = string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".housegame") : data;
         string expansion = Environment.GetEnvironmentVariable("HOUSEGAME_EXPANSION");
         if (!string.IsNullOrEmpty(expansion)) GooglePlayDownloader.ExpansionFolder = expansion;
-        Host.DeltaTime = 0.05f;
-        Host.ScreenWidth = 1280;
-        Host.ScreenHeight = 720;
         Host.MousePosition = new Vector3(640, 360, 0);
-        Host.Output = Console.WriteLine;
         Commands.Out = Console.Out;
 
         Scenes.Register();

@@ -416,10 +416,8 @@ public static class Scenes
         TargetMarketLibrary markets = new GameObject("_targetMarkets").AddComponent<TargetMarketLibrary>();
         markets.TargetMarkets = new List<TargetMarket>
         {
-            Market(models, TargetMarketTypes.Singles, "Singles", false, 1, 2, 1, 1, "lounge_modern_tv lounge_pop_armchair outdoor_modern_bbq", "lounge_modern_couch lounge_modern_painting", "bedroom_classic_wardrobe"),
             Market(models, TargetMarketTypes.Couple, "Young Couple", false, 1, 2, 1, 2, "bedroom_modern_bed bathroom_modern_bath kitchen_modern_fridge", "lounge_modern_tv bedroom_modern_lamp", "lounge_pop_armchair"),
-            Market(models, TargetMarketTypes.Family, "Family", true, 2, 4, 1, 2, "kitchen_classic_table laundry_all_washer bedroom_classic_bed", "garden_all_tree outdoor_modern_bbq", "lounge_modern_painting"),
-            Market(models, TargetMarketTypes.Retirees, "Retirees", false, 1, 2, 1, 2, "bedroom_classic_bed lounge_classic_rug outdoor_classic_setting", "garden_all_plant bathroom_classic_basin", "lounge_modern_tv")
+            Market(models, TargetMarketTypes.Family, "Family", true, 2, 4, 1, 2, "kitchen_classic_table laundry_all_washer bedroom_classic_bed", "garden_all_tree outdoor_modern_bbq", "lounge_modern_painting")
         };
 
         CharacterLibrary characters = new GameObject("_characters").AddComponent<CharacterLibrary>();

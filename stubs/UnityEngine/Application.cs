@@ -116,9 +116,7 @@ namespace UnityEngine
             {
                 string f = Path.Combine(root, "Assets", "Resources", path + ".png");
                 if (!File.Exists(f)) continue;
-                byte[] b = File.ReadAllBytes(f);
-                bool png = b.Length >= 24;
-                return new Texture2D(png ? BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(16)) : 0, png ? BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(20)) : 0) { name = Path.GetFileName(path) };
+                return new Texture2D(0, 0) { name = Path.GetFileName(path) };
             }
             return null;
         }

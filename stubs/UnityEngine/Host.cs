@@ -134,7 +134,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in all) if (b.started && Method(b.GetType(), message) != null && Ready(b)) Call(b, message);
         }
 
-        // ---- coroutines: yield null = next frame, yield a WWW = until it is done, yield a Coroutine = until it ends ----
+        // ---- coroutines: yield null = next frame, yield a WWW = until it is done ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine c = new Coroutine { owner = owner, routine = routine, frame = frame };
@@ -147,7 +147,6 @@ namespace UnityEngine
             if (c.routine.MoveNext())
             {
                 c.wait = c.routine.Current;
-                if (c.wait is IEnumerator nested) c.wait = StartCoroutine(c.owner, nested);
             }
             else
             {
@@ -159,7 +158,7 @@ namespace UnityEngine
         {
             if (c.done || c.frame == frame) return;
             if (c.owner.destroyed || !c.owner.go.activeInHierarchy) { c.done = true; routines.Remove(c); return; }
-            if (c.wait is WWW w && !w.isDone || c.wait is Coroutine n && !n.done) return;
+            if (c.wait is WWW w && !w.isDone) return;
             Step(c);
         }
 
@@ -218,7 +217,7 @@ namespace UnityEngine
             for (Type t = o.GetType(); t != null && t != stop && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !f.IsPublic) continue;
                     object v = f.GetValue(o);
                     if (v == null)
                     {
@@ -277,14 +276,6 @@ namespace UnityEngine
         {
             if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original is Component oc ? oc.go : null);
-            if (src is null)
-            {
-                Object a = original.Copy();
-                a.destroyed = false;
-                a.name = original.name + "(Clone)";
-                if (a is ScriptableObject) Fix(a, typeof(ScriptableObject), Map(), Map());
-                return a;
-            }
             Dictionary<object, object> map = Map(), seen = Map();
             List<Component> made = new List<Component>();
             GameObject copy = CopyTree(src, null, map, made);

@@ -14,7 +14,6 @@ namespace UnityEngine
         static bool Dead(Object o) { return o is null || o.destroyed; }
         public static bool operator ==(Object a, Object b) { return Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b); }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !Dead(o); }
         public override bool Equals(object o) { return o is Object x ? this == x : o == null && destroyed; }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -37,7 +36,7 @@ namespace UnityEngine
         }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere, Cube, Quad }
 
     public sealed class GameObject : Object
     {
@@ -76,35 +75,17 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type))
             {
-                if (type == typeof(RectTransform)) MakeRect();
                 return tr;
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
-            if (type.Namespace == "UnityEngine.UI") MakeRect();
             c.OnAdd();
             Engine.Created(c);
             return c;
         }
 
-        void MakeRect()
-        {
-            if (tr is RectTransform) return;
-            RectTransform r = new RectTransform();
-            r.go = this;
-            r.CopyFrom(tr);
-            r.par = tr.par;
-            r.kids = tr.kids;
-            if (!(tr.par is null)) tr.par.kids[tr.par.kids.IndexOf(tr)] = r;
-            foreach (Transform k in r.kids) k.par = r;
-            comps[comps.IndexOf(tr)] = r;
-            tr.destroyed = true;
-            tr = r;
-        }
-
         public T GetComponent<T>() { foreach (Component c in comps) if (c is T t) return t; return default(T); }
-        public Component GetComponent(Type type) { foreach (Component c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponentInChildren<T>() { List<T> l = new List<T>(); Collect(l, false, true); return l.Count > 0 ? l[0] : default(T); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { List<T> l = new List<T>(); Collect(l, includeInactive, false); return l.ToArray(); }
 
@@ -142,8 +123,6 @@ namespace UnityEngine
         public Renderer renderer { get { return go.renderer; } }
         public Camera camera { get { return go.camera; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         internal virtual void OnAdd() { }
         internal virtual void OnCloned() { }
@@ -181,7 +160,6 @@ namespace UnityEngine
     }
 
     public sealed class HideInInspector : Attribute { }
-    public sealed class SerializeField : Attribute { }
 
     public class UnityException : Exception
     {

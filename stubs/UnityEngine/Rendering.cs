@@ -3,15 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object { }
@@ -166,7 +162,7 @@ namespace UnityEngine
             {
                 foreach (GameObject g in Engine.objects)
                 {
-                    if ((g.tag != "MainCamera" && g.name != "Main Camera") || !g.activeInHierarchy) continue;
+                    if (g.tag != "MainCamera" || !g.activeInHierarchy) continue;
                     Camera c = g.GetComponent<Camera>();
                     if (!(c is null) && c.enabled) return c;
                 }

@@ -32,7 +32,6 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return par is null ? ls : Vector3.Scale(par.lossyScale, ls); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return par; } set { SetParent(value, true); } }
         public void SetParent(Transform p, bool worldPositionStays = true)
