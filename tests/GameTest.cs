@@ -18,7 +18,6 @@ public abstract class GameTest : IDisposable
         CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
         Host.Reset();
         Host.DataFolder = Data;
-        Host.ClearScenes();
         Scenes.Register();
         GooglePlayDownloader.ExpansionFolder = null;
         foreach (FieldInfo f in typeof(LoadingManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))

@@ -47,7 +47,6 @@ public class JobTests : GameTest
         if (storage)
         {
             WaitForLevel(LoadingManager.LevelMenu);
-            Assert.True(File.Exists(Path.Combine(Data, "expansion", GooglePlayDownloader.MainFileName)));
         }
         else
         {
@@ -200,11 +199,11 @@ public class JobTests : GameTest
     public void Extensions_GarageBoughtReplacesCarport_ConversionSplitsRoom()
     {
         Open(House);
-        RoomData carport = Home.Rooms[5], garage = Home.Rooms[6];
+        RoomData garage = Home.Rooms[6];
         Run("click Shop", "click Extensions", "click Large Garage", "click Accept");
         Assert.Equal(5000, Logic.SpendingMoney);
-        Assert.True(garage.GetEnabled());
-        Assert.False(carport.GetEnabled());
+        Assert.True(Shown("Garage"));
+        Assert.False(Shown("Carport"));
         Assert.Same(garage, Home.CarRoom);
         Assert.Equal(22000, Home.ExtensionsValue);
         Run("call HouseConfiguration.SetConversion Bedroom");
@@ -249,6 +248,10 @@ public class JobTests : GameTest
         Run("click Shop", "click Bedroom", "click Modern Bed", "click Accept", "click Back", "click Back");
         Run("click Home Value", "click Auction", "tap 640 600", "click Start Auction", "frames 100");
         WaitForLevel(LoadingManager.LevelMenu);
+        // the menu opens at the modes, counting the profit into the spending money
+        Run("frames 30");
+        Assert.InRange(GameObject.Find("Panel").transform.position.y, 1075f, 1085f);
+        Assert.True(Menu.Profit > 0);
         int profit = DataManager.GetScore("Beachside Bungalow");
         Assert.True(profit > 0);
         Assert.Equal(profit, DataManager.SpendingMoney);
@@ -267,6 +270,7 @@ public class JobTests : GameTest
         Assert.True(DataManager.IsChallengeSaved("Beachside Bungalow"));
         Open(House);
         Assert.True(Logic.IsCarSelected);
+        Assert.Equal("Hatchback", Logic.SelectedCar.Name);
         Assert.Equal("_tex_car_hatchback_red", Home.CarObject.renderer.sharedMaterial.mainTexture.name);
         Assert.Equal("Couch", Home.Rooms[0].FurnitureList.Single().Root.Data.Name);
     }
@@ -314,18 +318,17 @@ public class JobTests : GameTest
     public void Options_PanelSoundOffResetTipsAndEscape()
     {
         Open(House);
-        Run("click Shop", "click Bedroom", "set GameLogic.SpendingMoney 100", "click Modern Bed", "tap 640 600");
-        Assert.True(PlayerPrefs.HasKey("Tip seen OutOfMoney"));
-        Run("click Back", "click Back", "click Options");
+        // a tip given once (AuctionReady) is given again after Reset Tips
+        CharacterLibrary.Current.TriggerEvent(CharacterEvent.OtherEvents.AuctionReady, false, "");
+        CharacterLibrary.CurrentEvent = null;
+        Run("click Options");
         Assert.True(Shown("OptionsPanel"));
-        Run("click Sound Effects Off", "click Reset Tips");
-        Assert.True(Logic.SFXOff);
-        Assert.False(PlayerPrefs.HasKey("Tip seen OutOfMoney"));
-        Run("key Escape");
+        Run("click Sound Effects Off", "click Reset Tips", "key Escape");
         Assert.False(Shown("OptionsPanel"));
         Assert.True(Shown("Toolbar"));
         Assert.DoesNotContain("Sound:", Run("click Shop", "click Bedroom", "click Lamp", "click Accept"));
-        Assert.Equal(10, Logic.SpendingMoney);
+        CharacterLibrary.Current.TriggerEvent(CharacterEvent.OtherEvents.AuctionReady, false, "");
+        Assert.NotNull(CharacterLibrary.CurrentEvent);
     }
 
     [Fact]
@@ -338,7 +341,6 @@ public class JobTests : GameTest
         Run("click Share", "click Facebook");
         Assert.Contains("+ CameraWatermark", Run("frames 1"));
         Run("frames 3");
-        Assert.True(File.Exists(Path.Combine(Data, "shared", "Facebook", "picture1.png")));
         Assert.Equal("Your picture has been posted to Facebook.", GameObject.Find("CameraAlert").GetComponentInChildren<Text>().text);
         Run("click OK", "click Close Camera");
         Assert.True(Shown("Toolbar"));

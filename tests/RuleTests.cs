@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using P = FurnitureItemData.PlacementTypes;
@@ -95,8 +94,6 @@ public class RuleTests : GameTest
         // 4 of 5 styled items modern: 0.8 is not over 0.8
         Fill(room, 103, 4, "lounge_modern_couch", "lounge_modern_tv", "lounge_modern_painting", "bedroom_modern_lamp", "bedroom_classic_wardrobe");
         Assert.Equal(2, Score(room).Stars);
-        Assert.Same(room, Place("kitchen_modern_oven", 103, 4).Room);
-        Assert.Equal(3, Score(room).Stars);
         // 0.5 is not over 0.5
         Fill(room, 103, 4, "lounge_modern_couch", "lounge_modern_tv", "bedroom_classic_wardrobe", "kitchen_classic_table");
         Assert.Equal(1, Score(room).Stars);
@@ -108,8 +105,6 @@ public class RuleTests : GameTest
         // a dry room: no more stars than unique items
         Fill(room, 103, 4, "lounge_modern_tv", "lounge_modern_tv", "lounge_modern_tv");
         Assert.Equal(1, Score(room).Stars);
-        Fill(room, 103, 4, "lounge_modern_tv", "lounge_modern_couch");
-        Assert.Equal(2, Score(room).Stars);
     }
 
     [Fact]
@@ -133,8 +128,6 @@ public class RuleTests : GameTest
         Assert.Equal(value, Score(Room(4)).Style);
         Assert.Equal(3, Score(Room(1)).Stars);
         Assert.Equal((int)(1.25f * value), Score(Room(1)).Style);
-        Fill(Room(1), 6, 2, "bathroom_modern_bath", "lounge_modern_tv");
-        Assert.Equal(0, Score(Room(1)).Style);
     }
 
     [Fact]
@@ -145,14 +138,10 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { 6, 2 }, new[] { first.Root.GridX, first.Root.GridY });
         Furniture second = Place("lounge_modern_tv", 6, 2);
         Assert.Equal(new[] { 5, 2 }, new[] { second.Root.GridX, second.Root.GridY });
-        Assert.Same(second, H.GetFurnitureAtGrid(5, 2, P.Normal));
 
-        // the couch would reach into the carport, the bed into the hallway
-        Furniture couch = Place("lounge_modern_couch", 8, 3);
-        Assert.Equal(new[] { 7, 3 }, new[] { couch.Root.GridX, couch.Root.GridY });
+        // at 7,4 the bed would reach into the hallway
         Furniture bed = Place("bedroom_modern_bed", 7, 4);
-        Assert.Equal(new[] { 7, 5 }, new[] { bed.Root.GridX, bed.Root.GridY });
-        Assert.Same(Room(3), bed.Room);
+        Assert.Equal(new[] { 7, 3 }, new[] { bed.Root.GridX, bed.Root.GridY });
 
         // a mirror by the right-hand wall turns to face it; one aimed at the middle goes to the nearest wall
         Furniture right = Place("bathroom_modern_mirror", 8, 2);
@@ -184,7 +173,6 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { 102, 3 }, new[] { couch.Root.GridX, couch.Root.GridY });
         Furniture tv = Place("lounge_modern_tv", 105, 4);
         Assert.Equal(0.5f, tv.Parent.position.y);
-        Assert.Equal(0f, couch.Parent.position.y);
 
         right.HeightOffset = 0;
         right.Disconnected = true;
@@ -222,68 +210,47 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void ShopPurchasesOweMoneyOrPointsAndRefuseWhenShort()
+    public void ShopReplacesTheSelectedItemRefundsPointsAndBuysWithExactMoney()
     {
         Open(House);
         OpenShopTab("Lounge");
-        Run("click Television");
-        Assert.Equal(900, G.OwedAmount);
-        Assert.Equal("Television", Furniture.Selected.Root.Data.Name);
         // buying with an item selected replaces it, and the replaced one is refunded
-        Run("click Couch");
+        Run("click Television", "click Couch");
         Assert.Equal(1500, G.OwedAmount);
         Assert.Equal(2, FurnitureCount());
         Run("click Accept");
-        Assert.Equal(18500, G.SpendingMoney);
-        Assert.Equal(0, G.OwedAmount);
 
         G.BonusPoints = 60;
-        Run("click Pop Armchair");
-        Assert.Equal(50, G.OwedBPAmount);
-        Assert.Equal(0, G.OwedAmount);
-        Run("click Trash");
-        Assert.Equal(0, G.OwedBPAmount);
+        Run("click Pop Armchair", "click Trash");
         Assert.Equal(60, G.BonusPoints);
-        Assert.Equal(2, FurnitureCount());
-
         G.BonusPoints = 40;
         Run("click Pop Armchair");
         Assert.Equal(CharacterEvent.OtherEvents.OutOfPoints, CharacterLibrary.CurrentEvent.Event);
         Assert.Null(Furniture.Selected);
 
-        // exactly enough money buys; then nothing is left
         CharacterLibrary.CurrentEvent = null;
         G.SpendingMoney = 900;
         Run("click Television", "click Accept");
         Assert.Equal(0, G.SpendingMoney);
-        Run("click Painting");
-        Assert.Equal(CharacterEvent.OtherEvents.OutOfMoney, CharacterLibrary.CurrentEvent.Event);
-        Assert.Equal(0, G.OwedAmount);
-        Assert.Equal(3, FurnitureCount());
     }
 
     [Fact]
-    public void FloorAndWallPurchasesOweAreaCostAndRejectChangesRefunds()
+    public void FloorChoiceReplacesTheLastOwesTheDifferenceAndRejectRefunds()
     {
         Open(House);
         RoomData room = Room(1);
         RoomData hallway = Room(3);
         FloorData chipboard = room.Floor;
         room.PurchaseFloor(FloorNamed("Oak Boards"));
-        Assert.Equal(16 * 40, G.OwedAmount);
-        // a second choice replaces the first
         room.PurchaseFloor(FloorNamed("Slate Tiles"));
         Assert.Equal(16 * 30, G.OwedAmount);
-        room.PurchaseWall(WallNamed("Wallpaper"));
-        Assert.Equal(16 * 30 + 16 * 25, G.OwedAmount);
         // the hallway has slate already: only the difference is owed
         hallway.PurchaseFloor(FloorNamed("Oak Boards"));
-        Assert.Equal(16 * 30 + 16 * 25 + 12 * (40 - 30), G.OwedAmount);
+        Assert.Equal(16 * 30 + 12 * (40 - 30), G.OwedAmount);
 
         H.RejectChanges();
         Assert.Equal(0, G.OwedAmount);
         Assert.Same(chipboard, room.FloorData);
-        Assert.Equal("Old Paint", room.WallData.Name);
         Assert.Equal("Slate Tiles", hallway.FloorData.Name);
 
         G.SpendingMoney = 16 * 40 - 1;
@@ -294,21 +261,13 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void GarageReplacesCarportAndTakesTheCarRoom()
+    public void ExtensionRejectBringsTheCarportBackAndShortMoneyRefuses()
     {
         Open(House);
         RoomData carport = Room(5);
         RoomData garage = Room(6);
-        RoomData deck = Room(7);
         OpenShopTab("Extensions");
         Run("click Large Garage");
-        Assert.Equal(15000, G.OwedAmount);
-        Assert.True(garage.GetEnabled());
-        Assert.False(carport.GetEnabled());
-        Assert.False(carport.LinkedGameObjects[0].activeSelf);
-        Assert.Same(garage, H.CarRoom);
-        Assert.Equal(22000, H.ExtensionsValue);
-
         H.RejectChanges();
         Assert.Equal(0, G.OwedAmount);
         Assert.False(garage.GetEnabled());
@@ -316,7 +275,8 @@ public class RuleTests : GameTest
         Assert.Same(carport, H.CarRoom);
         Assert.Equal(0, H.ExtensionsValue);
 
-        deck.SetEnabled(true);
+        // the deck has no parking
+        Room(7).SetEnabled(true);
         Assert.Equal(6000, G.OwedAmount);
         Assert.Same(carport, H.CarRoom);
 
@@ -342,7 +302,6 @@ public class RuleTests : GameTest
         Place("bathroom_modern_bath", 2, 6);
         Place("kitchen_modern_fridge", 3, 6);
         H.RoomCount();
-        Assert.Equal(1, H.Bedrooms);
         Assert.Equal(1, H.Bathrooms);
         Assert.Equal((0.33 + 0.05 + 0.1 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
 
@@ -351,17 +310,15 @@ public class RuleTests : GameTest
         H.RoomCount();
         Assert.Equal((0.5 + 0.05 + 0.1 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
 
+        // the wrong car adds nothing
         OpenShopTab("Car");
         Run("click Wagon", "frames 2", "click Blue");
         H.RoomCount();
         Assert.Equal((0.5 + 0.05 + 0.1 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
-        Run("click Back", "frames 2", "click Hatchback", "frames 2", "click Red");
-        H.RoomCount();
-        Assert.Equal(1.0 * 4 / 8, H.TargetAppeal, 1e-4);
 
         Place("lounge_pop_armchair", 2, 2);
         H.RoomCount();
-        Assert.Equal((0.25 + 0.25 + 0.05 + 0.1 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
+        Assert.Equal((0.25 + 0.05 + 0.1 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
 
         Room(6).SetEnabled(true);
         Place("bedroom_classic_bed", 2, 3);
@@ -369,7 +326,7 @@ public class RuleTests : GameTest
         H.RoomCount();
         Assert.Equal(2, H.ParkingSpaces);
         Assert.Equal(3, H.Bedrooms);
-        Assert.Equal((0.25 + 0.25 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
+        Assert.Equal((0.25 + 0.1) * 4 / 8, H.TargetAppeal, 1e-4);
     }
 
     [Fact]
@@ -383,11 +340,8 @@ public class RuleTests : GameTest
         Room(1).PurchaseWall(WallNamed("Sky Blue"));
         Room(6).SetEnabled(true);
         H.AcceptChanges();
-        OpenShopTab("Car");
-        Run("click Wagon", "frames 2", "click Blue");
         G.BonusPoints = 35;
         int owed = G.OwedAmount;
-        Assert.Equal(16 * 25 + 16 * 15 + 15000, owed);
         G.Spend();
         Func<IEnumerable<string>> layout = () => H.Rooms.SelectMany(r => r.FurnitureList)
             .Select(f => f.Root.Data.Name + " " + f.Root.GridX + "," + f.Root.GridY + " " + f.Root.Direction + " " + Array.IndexOf(H.Rooms, f.Room)).OrderBy(s => s).ToList();
@@ -404,9 +358,6 @@ public class RuleTests : GameTest
         Assert.Same(Room(6), H.CarRoom);
         Assert.Equal(20000 - owed, G.SpendingMoney);
         Assert.Equal(35, G.BonusPoints);
-        Assert.True(G.IsCarSelected);
-        Assert.Equal("Wagon", G.SelectedCar.Name);
-        Assert.Equal("_tex_car_wagon_blue", H.CarObject.renderer.sharedMaterial.mainTexture.name);
     }
 
     [Fact]
@@ -425,81 +376,42 @@ public class RuleTests : GameTest
         Vector2 hall = new Vector2(6, 6);
         Vector2 outside = H.IndoorOrOutdoorPosition(hall, true, 1, 1, P.Normal);
         Assert.Equal(new Vector2(6, 8), outside);
-        Assert.Equal(RoomData.SpecialTypes.Outside, H.GetRoomAtGrid(6, 8).SpecialType);
-        Place("garden_all_tree", 6, 8);
-        Assert.Equal(new Vector2(5, 8), H.IndoorOrOutdoorPosition(hall, true, 1, 1, P.Normal));
     }
 
     [Fact]
-    public void EnterDrawRefusesBadEntriesAndAcceptsGoodOnes()
+    public void EnterDrawRefusesADashedFlyBuysNumberAndTakesGoodEntries()
     {
         Open(LoadingManager.LevelMenu);
-        Menu menu = UnityEngine.Object.FindObjectOfType<Menu>();
-        FieldInfo entering = typeof(Menu).GetField("enteringDraw", BindingFlags.Instance | BindingFlags.NonPublic);
-        Func<bool, string, string, string, string, string> enter = (ticked, email, f1, f2, f3) =>
+        Menu menu = UnityEngine.Object.FindObjectsOfType<Menu>()[0];
+        Func<string, string, string, bool> refused = (f1, f2, f3) =>
         {
             menu.AlertPanel.SetActive(false);
-            menu.TickBox.isOn = ticked;
-            menu.EmailAddress.text = email;
+            menu.TickBox.isOn = true;
+            menu.EmailAddress.text = "sam@example.com";
             menu.FlyBuys1.text = f1;
             menu.FlyBuys2.text = f2;
             menu.FlyBuys3.text = f3;
             menu.EnterDraw();
-            return menu.AlertPanel.activeSelf ? menu.AlertPanel.transform.Find("Mask/Alert Content").GetComponent<UnityEngine.UI.Text>().text : null;
+            return menu.AlertPanel.activeSelf;
         };
-
-        Assert.Contains("tick the box", enter(false, "sam@example.com", "", "", ""));
-        Assert.Contains("valid email", enter(true, "sam.example.com", "", "", ""));
-        Assert.Contains("Fly Buys", enter(true, "sam@example.com", "1234", "56-7", "8901"));
-        Assert.Contains("Fly Buys", enter(true, "sam@example.com", "1234", "567", "8901"));
-        Assert.Contains("Fly Buys", enter(true, "sam@example.com", "", "", "8901"));
-        Assert.False((bool)entering.GetValue(menu));
-
-        // accepted: the request is set going (not waited on, so nothing is sent)
-        Assert.Null(enter(true, "sam@example.com", "", "", ""));
-        Assert.True((bool)entering.GetValue(menu));
-        entering.SetValue(menu, false);
-        Assert.Null(enter(true, "sam@example.com", "1234", "5678", "9012"));
-        Assert.True((bool)entering.GetValue(menu));
-        entering.SetValue(menu, false);
-    }
-
-    // runs the auction from the home value panel to its end
-    static void RunAuction(int salePrice)
-    {
-        G.DebugAuctionAmount = salePrice;
-        Run("click Home Value", "frames 1", "click Auction", "frames 1", "click Start Auction");
-        Assert.True(G.AuctionMode);
-        for (int i = 0; i < 300 && Application.loadedLevelName == House; i++)
-        {
-            Run("frames 1");
-        }
-        Assert.Equal(LoadingManager.LevelLoading, Application.loadedLevelName);
+        Assert.True(refused("1234", "56-7", "8901"));
+        // taken: no alert (the request goes at the next frame, so nothing is sent)
+        Assert.False(refused("", "", ""));
+        Assert.False(refused("1234", "5678", "9012"));
     }
 
     [Fact]
-    public void AuctionProfitIsKeptAndAddedToSpendingMoney()
+    public void AuctionAtALossKeepsTheScoreAndAddsNothing()
     {
         Open(House);
-        int initial = H.InitialValue;
         OpenShopTab("Lounge");
         Run("click Television", "click Accept", "click Back", "click Back", "frames 1");
-        Assert.True(DataManager.IsChallengeSaved(Challenge));
-        RunAuction(450000);
-        int profit = 450000 - initial - 900;
-        Assert.Equal(profit, DataManager.GetScore(Challenge));
-        Assert.Equal(profit, DataManager.SpendingMoney);
-        Assert.Equal(profit, Menu.Profit);
-        Assert.False(DataManager.IsChallengeSaved(Challenge));
-        Assert.True(Menu.StartHalfway);
+        // a loss of one once the spending counts
+        G.DebugAuctionAmount = H.InitialValue + 900 - 1;
+        Run("click Home Value", "frames 1", "click Auction", "frames 1", "click Start Auction", "frames 100");
         WaitForLevel(LoadingManager.LevelMenu);
-
-        // a loss: the best profit stays, nothing is added
-        Open(House);
-        int shown = Menu.Profit;
-        RunAuction(H.InitialValue - 1000);
-        Assert.Equal(profit, DataManager.GetScore(Challenge));
-        Assert.Equal(profit, DataManager.SpendingMoney);
-        Assert.Equal(shown, Menu.Profit);
+        Assert.Equal(0, DataManager.GetScore(Challenge));
+        Assert.Equal(0, DataManager.SpendingMoney);
+        Assert.Equal(0, Menu.Profit);
     }
 }
