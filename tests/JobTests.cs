@@ -109,6 +109,10 @@ public class JobTests : GameTest
         Run("frames 1");
         Assert.True(Home.MyFirstHomeMode);
         Assert.Equal(5000, Logic.SpendingMoney);
+        // the auction is Property Market's
+        Run("click Home Value");
+        Assert.True(Shown("MyHomePanel"));
+        Assert.False(Shown("Auction Button"));
     }
 
     [Fact]
@@ -126,6 +130,15 @@ public class JobTests : GameTest
         Assert.Contains("valid email", TextOf("Alert Content"));
         Run("click OK", "type EmailAddress me@example.com", "type FlyBuys1 12", "click Submit");
         Assert.Contains("Fly Buys", TextOf("Alert Content"));
+        // a good entry is sent; with no server on the proxy's port the alert says so
+        System.Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
+        Run("click OK", "type FlyBuys1 1234", "type FlyBuys2 5678", "type FlyBuys3 9012", "click Submit");
+        for (int i = 0; i < 100 && !Shown("AlertPanel"); i++)
+        {
+            System.Threading.Thread.Sleep(50);
+            Commands.Run("frames 1");
+        }
+        Assert.Contains("couldn't record", TextOf("Alert Content"));
     }
 
     [Fact]
@@ -206,6 +219,8 @@ public class JobTests : GameTest
         Assert.False(Shown("Carport"));
         Assert.Same(garage, Home.CarRoom);
         Assert.Equal(22000, Home.ExtensionsValue);
+        Run("click Large Deck");
+        Assert.Contains("the Large Deck.", GameObject.Find("Character").GetComponentInChildren<Text>().text);
         Run("call HouseConfiguration.SetConversion Bedroom");
         Assert.True(Home.Rooms[10].GetEnabled() && Home.Rooms[11].GetEnabled());
         Assert.False(Home.Rooms[2].GetEnabled());

@@ -97,7 +97,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
         public static void SetString(string key, string value) { Set(key, "s:" + value); }
-        public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { Data.Remove(key); }
         public static void Save()
         {

@@ -30,7 +30,6 @@ namespace UnityEngine
             KeyValuePair<string, Action> scene = new KeyValuePair<string, Action>(name, build);
             if (i < 0) Engine.scenes.Add(scene); else Engine.scenes[i] = scene;
         }
-        public static void ClearScenes() { Engine.scenes.Clear(); }
         public static void LoadScene(string name) { Engine.Load(name); }
         public static void Frame() { Engine.Frame(); }
 
