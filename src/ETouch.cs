@@ -5,8 +5,8 @@ public static class ETouch
     public static float ZoomDelta;
     public static float AngleDelta;
 
-    private static bool hasPoints;
-    private static int pointsFrame;
+    // the frame whose touches point1 and point2 hold; -1 when none
+    private static int pointsFrame = -1;
     private static Vector3 point1;
     private static Vector3 point2;
 
@@ -15,7 +15,7 @@ public static class ETouch
         ZoomDelta = 0f;
         AngleDelta = 0f;
         Vector3 p1, p2;
-        if (!hasPoints || pointsFrame != Time.frameCount - 1 || !GroundPoints(cam, ground, out p1, out p2))
+        if (pointsFrame != Time.frameCount - 1 || !GroundPoints(cam, ground, out p1, out p2))
         {
             return;
         }
@@ -25,8 +25,7 @@ public static class ETouch
 
     public static void SetNewPoints(Camera cam, Plane ground)
     {
-        hasPoints = GroundPoints(cam, ground, out point1, out point2);
-        pointsFrame = Time.frameCount;
+        pointsFrame = GroundPoints(cam, ground, out point1, out point2) ? Time.frameCount : -1;
     }
 
     private static bool GroundPoints(Camera cam, Plane ground, out Vector3 p1, out Vector3 p2)
