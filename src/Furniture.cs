@@ -74,10 +74,9 @@ public class Furniture : MonoBehaviour
 
 	    if (!obj.Snap(gridX, gridY))
 	    {
-	        Destroy(obj.gameObject);
+	        obj.DestroyThis(select);
 	    }
-
-	    if (select)
+	    else if (select)
 	    {
 	        Selected = obj;
 	    }
@@ -138,10 +137,10 @@ public class Furniture : MonoBehaviour
                 if(yAngle < 45.0f || yAngle > 315.0f)
                 {
                     euler.y = 0;
-                } else if(yAngle > 45.0f && yAngle < 135.0f)
+                } else if(yAngle >= 45.0f && yAngle < 135.0f)
                 {
                     euler.y = 90;
-                } else if (yAngle > 135.0f && yAngle < 225.0f)
+                } else if (yAngle >= 135.0f && yAngle < 225.0f)
                 {
                     euler.y = 180;
                 } else
@@ -180,7 +179,7 @@ public class Furniture : MonoBehaviour
         {
             Selected = null;
         }
-        Destroy(this.gameObject);
+        Destroy(Parent.gameObject);
     }
 
     public void RemoveAllReferences()
@@ -346,6 +345,12 @@ public class Furniture : MonoBehaviour
                                 break;
 
                             Dir = (Dir + 1) % 4;
+                        }
+
+                        //The area above was checked for Root.Direction's footprint
+                        if (Width != Depth && (Dir - Root.Direction) % 2 != 0)
+                        {
+                            continue;
                         }
                     }
 

@@ -1664,7 +1664,7 @@ public class GameLogic : MonoBehaviour
         SpendingMoneyText.text = SpendingMoney.ToString("C0");
         HomeValueText.text = HouseConfiguration.Current.CalculateHomeValue().ToString("C0");
         HomeValueBreakdown.text = (400000 + HouseConfiguration.Current.ExtensionsValue).ToString("C0") + newline + HouseConfiguration.Current.FurnishingsValue.ToString("C0") + newline + newline + newline + (400000 + HouseConfiguration.Current.ExtensionsValue + HouseConfiguration.Current.FurnishingsValue).ToString("C0");
-        if (!HouseConfiguration.Current.MyFirstHomeMode)
+        if (!HouseConfiguration.Current.MyFirstHomeMode && HouseConfiguration.Current.ChallengeConfiguration != null)
             HomeValueSpending.text = (HouseConfiguration.Current.ChallengeConfiguration.SpendingMoney - SpendingMoney).ToString("C0") + newline + SpendingMoney.ToString("C0");
         HouseStar1.SetActive(HouseConfiguration.Current.StarAverage > 0.5f);
         HouseStar15.SetActive(HouseConfiguration.Current.StarAverage > 1f);

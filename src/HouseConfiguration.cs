@@ -600,7 +600,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	}
 	
 	public void Deserialise() {
-		string[] roomData;
+		string[] roomData = new string[0];
 		int currentRoomData = 0;
 		if (this.MyFirstHomeMode)
 		{
@@ -609,7 +609,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				'~'
 			});
 		}
-		else
+		else if (this.ChallengeConfiguration != null)
 		{
 			roomData = DataManager.LoadChallenge(this.ChallengeConfiguration.Title).Split(new char[]
 			{

@@ -38,7 +38,7 @@ public class InteractiveIcon : MonoBehaviour
 
     public void CleanUp()
     {
-        Destroy(IconImage);
-        Destroy(this);
+        Destroy(IconImage.gameObject);
+        Destroy(gameObject);
     }
 }

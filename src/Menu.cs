@@ -64,6 +64,7 @@ public class Menu : MonoBehaviour
         PanelRect = Panel.GetComponent<RectTransform>();
         Level1Position = PanelRect.transform.position.y;
         CameraMovementScale /= Screen.height;
+        Level2Position = Screen.height * Level2PositionMultiplier;
         if (StartHalfway)
         {
             Target = 1;
@@ -76,6 +77,7 @@ public class Menu : MonoBehaviour
             // init the unlocked
             foreach (var configuration in ChallengeConfigurationLibrary.Current.ChallengeConfigurations)
             {
+                if (configuration == null) continue;
                 if (DataManager.GetScore(configuration.Title) > 0)
                 {
                     DataManager.SetHouseUnlocked(ChallengeConfigurationLibrary.Current.HousesDictionary[configuration.House].SceneName, true);
@@ -359,7 +361,7 @@ public class Menu : MonoBehaviour
             form.AddField("email", EmailAddress.text);
             form.AddField("flybuys", "6014" + FlyBuys1.text + FlyBuys2.text + FlyBuys3.text);
             form.AddField("phonenumber", PhoneNumber.text);
-            var www = new WWW("http://signup.gamestudio.example:8080/signup", form);
+            var www = new WWW("https://signup.gamestudio.example:8080/signup", form);
             StartCoroutine(WaitForRequest(www));
             enteringDraw = false;
         }

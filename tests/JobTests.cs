@@ -73,6 +73,10 @@ public class JobTests : GameTest
         Assert.False(Host.QuitRequested);
         Assert.Contains("Quit", Run("key Escape"));
         Assert.True(Host.QuitRequested);
+        // back from a house it opens at the modes
+        Menu.StartHalfway = true;
+        Host.LoadScene(LoadingManager.LevelMenu);
+        Assert.InRange(GameObject.Find("Panel").transform.position.y, 1075f, 1085f);
     }
 
     [Fact]
@@ -131,7 +135,7 @@ public class JobTests : GameTest
         Run("click OK", "type EmailAddress me@example.com", "type FlyBuys1 12", "click Submit");
         Assert.Contains("Fly Buys", TextOf("Alert Content"));
         // a good entry is sent; with no server on the proxy's port the alert says so
-        System.Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
+        System.Environment.SetEnvironmentVariable("HTTPS_PROXY", "http://127.0.0.1:9");
         Run("click OK", "type FlyBuys1 1234", "type FlyBuys2 5678", "type FlyBuys3 9012", "click Submit");
         for (int i = 0; i < 100 && !Shown("AlertPanel"); i++)
         {
@@ -166,8 +170,10 @@ public class JobTests : GameTest
         Assert.Equal(19200, Logic.SpendingMoney);
         Assert.Null(Furniture.Selected);
         Run("click Back", "click Garden", "click Tree");
-        Assert.Same(Home.OutsideRoom, Furniture.Selected.Room);
+        Furniture tree = Furniture.Selected;
+        Assert.Same(Home.OutsideRoom, tree.Room);
         Run("click Trash");
+        Assert.True(tree.Parent == null);
         Assert.Equal(19200, Logic.SpendingMoney);
         Assert.DoesNotContain(Object.FindObjectsOfType<Furniture>(), f => f.Root.Data.Name == "Tree");
         Run("set GameLogic.SpendingMoney 100", "click Pot Plant", "click Tree");
@@ -297,6 +303,7 @@ public class JobTests : GameTest
         Run("click Shop", "click Bedroom", "click Modern Bed", "click Accept", "frames 10");
         Assert.True(Shown("BonusIcon(Clone)"));
         Run("tap BonusIcon");
+        Assert.False(Shown("BonusIcon(Clone)"));
         Assert.Equal(50, Logic.BonusPoints);
         Assert.Equal("bonus", Host.LastSound);
         Run("click Back", "click Lounge", "click Pop Armchair", "click Accept");

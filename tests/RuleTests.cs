@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using P = FurnitureItemData.PlacementTypes;
@@ -148,6 +149,11 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { 8, 2, 3 }, new[] { right.Root.GridX, right.Root.GridY, right.Root.Direction });
         Furniture middle = Place("bathroom_modern_mirror", 6, 3);
         Assert.Equal(new[] { 5, 3, 1 }, new[] { middle.Root.GridX, middle.Root.GridY, middle.Root.Direction });
+        // a wide painting takes the cells of the way it was turned
+        Item("lounge_modern_painting").Dimensions = new Vector2(2, 1);
+        Furniture wide = Place("lounge_modern_painting", 1, 3);
+        int turned = wide.Root.Direction % 2;
+        Assert.Same(wide, H.WallFurnitureGrid[wide.Root.GridX + 1 - turned][wide.Root.GridY + turned]);
     }
 
     [Fact]
@@ -201,12 +207,16 @@ public class RuleTests : GameTest
         int count = FurnitureCount();
         Furniture lamp = Place("bedroom_modern_lamp", 6, 2);
         Assert.True(lamp == null);
+        Assert.True(lamp.Parent == null);
         Assert.Equal(3, lamp.Root.Direction);
         Assert.Equal(count, FurnitureCount());
         // its own cells taken too: the couch can't move, turns three times and stays
         H.FurnitureGrid[6][2] = H.FurnitureGrid[6][3] = blocker;
         Assert.False(couch.Snap(6, 2));
         Assert.Equal(0, couch.Root.Direction);
+        // bought with no cell free, it is not kept and not charged
+        Run("click Shop", "click Bedroom", "click Lamp");
+        Assert.Equal(0, G.OwedAmount);
     }
 
     [Fact]
@@ -398,6 +408,27 @@ public class RuleTests : GameTest
         // taken: no alert (the request goes at the next frame, so nothing is sent)
         Assert.False(refused("", "", ""));
         Assert.False(refused("1234", "5678", "9012"));
+    }
+
+    [Fact]
+    public void MenuPassesOverAnEmptyChallengeSlotAndAHouseStartsWithoutAChallenge()
+    {
+        MethodInfo buildMenu = typeof(Scenes).GetMethod("BuildMenu", BindingFlags.NonPublic | BindingFlags.Static);
+        Host.RegisterScene(LoadingManager.LevelMenu, () =>
+        {
+            buildMenu.Invoke(null, null);
+            ChallengeConfigurationLibrary library = UnityEngine.Object.FindObjectsOfType<ChallengeConfigurationLibrary>()[0];
+            library.ChallengeConfigurations = new ChallengeConfiguration[] { null }.Concat(library.ChallengeConfigurations).ToArray();
+        });
+        DataManager.SetScore(Challenge, 100);
+        Open(LoadingManager.LevelMenu);
+        Assert.Equal(1, PlayerPrefs.GetInt("Unlocked " + House));
+
+        Host.LoadScene(House);
+        H.ChallengeConfiguration = null;
+        Run("frames 20");
+        Assert.True(H.IsReady);
+        Assert.Same(TargetMarketLibrary.Current.TargetMarkets[0], H.TargetMarket);
     }
 
     [Fact]
