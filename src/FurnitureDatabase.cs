@@ -306,7 +306,7 @@ public class FurnitureLibrary : MonoBehaviour
                         return item;
                     }
 
-                    if(item.Name == searchFor)
+                    if(item.Name.Trim().ToLower() == searchFor)
                     {
                         return item;
                     }

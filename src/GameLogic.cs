@@ -533,9 +533,9 @@ public class GameLogic : MonoBehaviour
                                 Cost = floor.FormattedCost,
                                 ToggleCall = (selected) =>
                                 {
-									GoogleUniversalAnalytics.Instance.sendEventHit(AnalyticsShop, AnalyticsShopPurchasedFloor, floor.Material.name, 1);
                                     if (selected)
                                     {
+                                        GoogleUniversalAnalytics.Instance.sendEventHit(AnalyticsShop, AnalyticsShopPurchasedFloor, floor.Material.name, 1);
                                         SelectedFloor = floor;
                                     }
                                 }

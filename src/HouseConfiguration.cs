@@ -1148,7 +1148,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				{
 					if (slice.name.Contains("extPortal_K1") || slice.name.Contains("extPortal_L1")) {
 						int rotation = slice.name.Contains("extPortal_K1") ? -45 : 45;
-						if (slice.transform.eulerAngles.y > -1f && slice.transform.eulerAngles.y < 1f) {
+						if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f) {
 							if (slice.transform.position.x == (float)(x - 1) && slice.transform.position.z == (float)(y + 1)) {
 								return new HouseConfiguration.SliceResult
 								{
@@ -1176,7 +1176,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 						}
 						else
 						{
-							if (slice.transform.eulerAngles.y > -1f && slice.transform.eulerAngles.y < 1f)
+							if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f)
 							{
 								if (slice.name.Contains("manualfix"))
 								{

@@ -43,7 +43,7 @@ public class ModelTest : MonoBehaviour
             Vector3 newBound = GetMaxBounds(child.gameObject);
 
             if (maxBounds == Vector3.zero) maxBounds = newBound;
-            else
+            else if (newBound != Vector3.zero)
             {
                 maxBounds.x = Mathf.Max(maxBounds.x, newBound.x);
                 maxBounds.y = Mathf.Max(maxBounds.y, newBound.y);
@@ -68,7 +68,7 @@ public class ModelTest : MonoBehaviour
             Vector3 newBound = GetMinBounds(child.gameObject);
 
             if (minBounds == Vector3.zero) minBounds = newBound;
-            else
+            else if (newBound != Vector3.zero)
             {
                 minBounds.x = Mathf.Min(minBounds.x, newBound.x);
                 minBounds.y = Mathf.Min(minBounds.y, newBound.y);
@@ -206,6 +206,7 @@ public class ModelTest : MonoBehaviour
             {
                 if (!ContainsWorldPoint(corners))
                 {
+                    camera.transform.position -= camera.transform.rotation * new Vector3(0, 0, 0.01f);
                     return;
                 }
             }

@@ -176,8 +176,8 @@ public class RoomData
 			SavedString += "|w:" + Wall.Material.name;
 		}
 		
-		if (FloorData != null && FloorData.Material != null) {
-			SavedString += "|f:" + FloorData.Material.name;
+		if (Floor != null && Floor.Material != null) {
+			SavedString += "|f:" + Floor.Material.name;
 		}
 
 		foreach (Furniture F in FurnitureList) {
@@ -577,9 +577,9 @@ public class RoomData
 
 			for (int i = 1; i < Rectangles.Length; i++) {
 				minX = Mathf.Min(Rectangles[i].GridX, minX);
-				maxX = Mathf.Max(Rectangles[i].GridX + Rectangles[i].Width - 1, maxX);
+				maxX = Mathf.Max(Rectangles[i].GridX + Rectangles[i].Width, maxX);
 				minY = Mathf.Min(Rectangles[i].GridY, minY);
-				maxY = Mathf.Max(Rectangles[i].GridY + Rectangles[i].Length - 1, maxY);
+				maxY = Mathf.Max(Rectangles[i].GridY + Rectangles[i].Length, maxY);
 			}
 
 			return Functions.GridToWorld((minX + maxX) / 2f, (minY + maxY) / 2f);
