@@ -323,25 +323,25 @@ public class Furniture : MonoBehaviour
                     //Wall furnitures get adjusted dynamically
                     if (Root.Data.PlacementType == FurnitureItemData.PlacementTypes.Wall)
                     {
-                        Wall South = HouseConfiguration.Current.WallGrid[x][y][2];
-                        Wall East = HouseConfiguration.Current.WallGrid[x][y][1];
-                        Wall North = HouseConfiguration.Current.WallGrid[x][y][3];
-                        Wall West = HouseConfiguration.Current.WallGrid[x][y][0];
+                        Wall Top = HouseConfiguration.Current.WallGrid[x][y][HouseConfiguration.WallTop];
+                        Wall Left = HouseConfiguration.Current.WallGrid[x][y][HouseConfiguration.WallLeft];
+                        Wall Right = HouseConfiguration.Current.WallGrid[x][y][HouseConfiguration.WallRight];
+                        Wall Bottom = HouseConfiguration.Current.WallGrid[x][y][HouseConfiguration.WallBottom];
 
-                        if(South == null && East == null && North == null && West == null)
+                        if(Top == null && Left == null && Right == null && Bottom == null)
                         {
                             continue;
                         }
 
                         while(true)
                         {
-                            if (Dir == 0 && West != null)
+                            if (Dir == 0 && Bottom != null)
                                 break;
-                            if (Dir == 1 && East != null)
+                            if (Dir == 1 && Left != null)
                                 break;
-                            if (Dir == 2 && South != null)
+                            if (Dir == 2 && Top != null)
                                 break;
-                            if (Dir == 3 && North != null)
+                            if (Dir == 3 && Right != null)
                                 break;
 
                             Dir = (Dir + 1) % 4;

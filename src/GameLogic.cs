@@ -1037,7 +1037,7 @@ public class GameLogic : MonoBehaviour
     public void ButtonMenuPressed()
     {
         HouseConfiguration.Current.Serialise();
-        LoadingManager.Level = "_scn_menu_02";
+        LoadingManager.Level = LoadingManager.LevelMenu;
     }
 
     public void ButtonSavePressed()

@@ -349,12 +349,12 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				HouseConfiguration.SliceResult match = this.FindHorizontalSlice(slices, i, rectangle.GridY);
 				if (match != null)
 				{
-					this.WallGrid[i][rectangle.GridY][0] = Wall.AttachRoomData(match.slice, room, match.invert, match.rotation, secondary);
+					this.WallGrid[i][rectangle.GridY][HouseConfiguration.WallBottom] = Wall.AttachRoomData(match.slice, room, match.invert, match.rotation, secondary);
 				}
 				match = this.FindHorizontalSlice(slices, i, rectangle.GridY + rectangle.Length);
 				if (match != null)
 				{
-					this.WallGrid[i][rectangle.GridY + rectangle.Length - 1][2] = Wall.AttachRoomData(match.slice, room, !match.invert, match.rotation, secondary);
+					this.WallGrid[i][rectangle.GridY + rectangle.Length - 1][HouseConfiguration.WallTop] = Wall.AttachRoomData(match.slice, room, !match.invert, match.rotation, secondary);
 				}
 			}
 			for (int j = rectangle.GridY; j < rectangle.GridY + rectangle.Length; j++)
@@ -362,12 +362,12 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				HouseConfiguration.SliceResult match = this.FindVerticalSlice(slices, rectangle.GridX, j);
 				if (match != null)
 				{
-					this.WallGrid[rectangle.GridX][j][1] = Wall.AttachRoomData(match.slice, room, match.invert, match.rotation, secondary);
+					this.WallGrid[rectangle.GridX][j][HouseConfiguration.WallLeft] = Wall.AttachRoomData(match.slice, room, match.invert, match.rotation, secondary);
 				}
 				match = this.FindVerticalSlice(slices, rectangle.GridX + rectangle.Width, j);
 				if (match != null)
 				{
-					this.WallGrid[rectangle.GridX + rectangle.Width - 1][j][3] = Wall.AttachRoomData(match.slice, room, !match.invert, match.rotation, secondary);
+					this.WallGrid[rectangle.GridX + rectangle.Width - 1][j][HouseConfiguration.WallRight] = Wall.AttachRoomData(match.slice, room, !match.invert, match.rotation, secondary);
 				}
 			}
 		}
@@ -525,7 +525,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			if (!this.MyFirstHomeMode)
 			{
 				GameLogic.Current.SpendingMoney = this.ChallengeConfiguration.SpendingMoney;
-				GoogleUniversalAnalytics.Instance.sendEventHit("Activity", "Challenge Mode", this.ChallengeConfiguration.Title, 1);
+				GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsActivity, GameLogic.AnalyticsActivityChallangeMode, this.ChallengeConfiguration.Title, 1);
 				challengeSaved = DataManager.IsChallengeSaved(this.ChallengeConfiguration.Title);
 			}
 			else
@@ -592,7 +592,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		}
 		else
 		{
-			GoogleUniversalAnalytics.Instance.sendEventHit("Activity", "Started My First Home Mode", UnityEngine.Application.loadedLevelName, 1);
+			GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsActivity, GameLogic.AnalyticsActivityStartedMyFirstHomeMode, UnityEngine.Application.loadedLevelName, 1);
 		}
 		this.Deserialise();
 		this.RoomCount();
@@ -690,7 +690,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		}
 		if (this.MyFirstHomeMode)
 		{
-			GoogleUniversalAnalytics.Instance.sendEventHit("Activity", "My First Home Mode Furnishings", UnityEngine.Application.loadedLevelName, HouseConfiguration.Current.FurnishingsValue);
+			GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsActivity, GameLogic.AnalyticsActivityMyHomeFurnishings, UnityEngine.Application.loadedLevelName, HouseConfiguration.Current.FurnishingsValue);
 			DataManager.SaveHouse(result);
 			return;
 		}
@@ -911,7 +911,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					if (!this._selectedRightCarBefore)
 					{
 						this._selectedRightCarBefore = true;
-						GoogleUniversalAnalytics.Instance.sendEventHit("Sponsor", "Chose correct car", string.Empty, 1);
+						GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsSponsor, GameLogic.AnalyticsSponsorChoseRightCar, string.Empty, 1);
 						this.MarketingEffect(this.CarObject.transform.position);
 					}
 					break;

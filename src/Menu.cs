@@ -88,7 +88,7 @@ public class Menu : MonoBehaviour
 
     public void ClickedCompetition()
     {
-        GoogleUniversalAnalytics.Instance.sendEventHit("Sponsor", "Clicked competition", string.Empty, 1);
+        GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsSponsor, GameLogic.AnalyticsSponsorClickedCompetition, string.Empty, 1);
     }
 
     public void ClickedBackToTop()
@@ -248,7 +248,7 @@ public class Menu : MonoBehaviour
 
     public void EnterDraw()
     {
-        GoogleUniversalAnalytics.Instance.sendEventHit("Sponsor", "Clicked enter draw", string.Empty, 1);
+        GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsSponsor, GameLogic.AnalyticsSponsorClickedEnterDraw, string.Empty, 1);
         if (!TickBox.isOn)
         {
             Alert("You must accept these terms and conditions in order to enter the competition. \n\nPlease go back and tick the box to continue.");
@@ -273,7 +273,7 @@ public class Menu : MonoBehaviour
 
     public void OurFirstHomeWebsite()
     {
-        GoogleUniversalAnalytics.Instance.sendEventHit("Sponsor", "Opened 'Watch Show' link", string.Empty, 1);
+        GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsSponsor, GameLogic.AnalyticsSponsorOpenedWatchShowLink, string.Empty, 1);
         Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.ondemand&hl=en");
     }
 
@@ -291,7 +291,7 @@ public class Menu : MonoBehaviour
             RefreshCompetitionState();
             DrawPanel2.SetActive(false);
             ThanksPanel.SetActive(true);
-            GoogleUniversalAnalytics.Instance.sendEventHit("Sponsor", "Successfully entered draw", string.Empty, 1);
+            GoogleUniversalAnalytics.Instance.sendEventHit(GameLogic.AnalyticsSponsor, GameLogic.AnalyticsSponsorEnteredDraw, string.Empty, 1);
         }
         else
         {
