@@ -1539,7 +1539,7 @@ public class GameLogic : MonoBehaviour
             _shopButtonsDirty = false;
             for (int i = 0; i < 1; i++)
             {
-                int rows = (int)((float)Mathf.CeilToInt(CurrentShopButtons.Length / (float)3));
+                int rows = Mathf.CeilToInt(CurrentShopButtons.Length / 3f);
                 float width = 0;
 
                 for (int ctr = 0; ctr < CurrentShopButtons.Length; ctr++)
@@ -1615,7 +1615,7 @@ public class GameLogic : MonoBehaviour
                 MousePos3 = _ray.GetPoint(_rayDistance);
                 MousePos3.y = 0;
             }
-            MousePos2 = (Vector2)Input.mousePosition;
+            MousePos2 = Input.mousePosition;
         }
         else
         {

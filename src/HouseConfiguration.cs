@@ -422,8 +422,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					plane.renderer.material.color = color;
 					UnityEngine. GameObject container = new UnityEngine.GameObject();
 					plane.transform.parent = container.transform;
-					container.transform.localScale = new UnityEngine.Vector3((float)rectangle2.Width, (float)rectangle2.Length, 0f);
-					container.transform.position = Functions.GridToWorld(new UnityEngine.Vector2((float)rectangle2.GridX, (float)rectangle2.GridY));
+					container.transform.localScale = new UnityEngine.Vector3(rectangle2.Width, rectangle2.Length, 0f);
+					container.transform.position = Functions.GridToWorld(new UnityEngine.Vector2(rectangle2.GridX, rectangle2.GridY));
 					container.transform.position += new UnityEngine.Vector3(0f, 0.1f, 0f);
 					container.transform.Rotate(90f, 0f, 0f);
 					room.DebugMeshes.Add(container);
@@ -725,13 +725,13 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 						}
 					}
 					bool works = true;
-					for (int k = i; k < (float)i + width; k++)
+					for (int k = i; k < i + width; k++)
 					{
 						if (!works)
 						{
 							break;
 						}
-						for (int l = j; l < (float)j + depth; l++)
+						for (int l = j; l < j + depth; l++)
 						{
 							if (testRoom!=this.GetRoomAtGrid(k, l))
 							{
@@ -749,11 +749,11 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					{
 						continue;
 					}
-					float distance = Functions.Distance2(pos.x, pos.y, (float)i, (float)j);
+					float distance = Functions.Distance2(pos.x, pos.y, i, j);
 					if (minDistance==-1f || distance < minDistance)
 					{
-						bestmatch.x = (float)i;
-						bestmatch.y = (float)j;
+						bestmatch.x = i;
+						bestmatch.y = j;
 						minDistance = distance;
 					}
 				}
@@ -894,7 +894,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		this.StarAverage = 0f;
 		if (this.TotalRooms > 0)
 		{
-			this.StarAverage = (float)starcount / (float)this.TotalRooms;
+			this.StarAverage = (float)starcount / this.TotalRooms;
 		}
 		float targetNess = 0f;
 		
@@ -919,9 +919,9 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			}
 		}
 		float addValue = 0f;
-		addValue += UnityEngine.Mathf.Clamp((float)this.Loves.Count / 3f * 0.33f, 0f, 0.33f);
-		addValue += UnityEngine.Mathf.Clamp((float)this.Likes.Count / 2f * 0.17f, 0f, 0.17f);
-		addValue -= UnityEngine.Mathf.Clamp((float)this.Hates.Count / 2f * 0.5f, 0f, 0.5f);
+		addValue += UnityEngine.Mathf.Clamp(this.Loves.Count / 3f * 0.33f, 0f, 0.33f);
+		addValue += UnityEngine.Mathf.Clamp(this.Likes.Count / 2f * 0.17f, 0f, 0.17f);
+		addValue -= UnityEngine.Mathf.Clamp(this.Hates.Count / 2f * 0.5f, 0f, 0.5f);
 		if (addValue > this.maxLikesLoves && !GameLogic.Current.ObjectPanelActive) {
 			this.maxLikesLoves = addValue;
 			this.MarketingEffect(GameLogic.Current.CurrentCameraTarget.transform.parent.position);
@@ -980,7 +980,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		GameLogic.Current.NumberBedroom.SetNumber(this.Bedrooms, hasRightBedrooms);
 		this.TargetAppeal = UnityEngine.Mathf.Clamp(targetNess, 0f, 1f);
 		this.Mandatories.Remove(FurnitureItemData.Mandatories.NotMandatory);
-		this.TargetAppeal *= (float)Mandatories.Count / 8f;
+		this.TargetAppeal *= Mandatories.Count / 8f;
 		GameLogic.Current.HomeValueMarketAppealBar.sizeDelta = new UnityEngine.Vector2(GameLogic.Current.HomeValueMarketAppealBG.rect.width * this.TargetAppeal, GameLogic.Current.HomeValueMarketAppealBar.sizeDelta.y);
 	}
 	
@@ -1072,7 +1072,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 						{
 							x++;
 						}
-						if (slice.transform.position.x == (float)x && slice.transform.position.z == (float)y)
+						if (slice.transform.position.x == x && slice.transform.position.z == y)
 						{
 							return new HouseConfiguration.SliceResult
 							{
@@ -1087,7 +1087,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					{
 						x--;
 					}
-					if (slice.transform.position.x == (float)(x + 1) && slice.transform.position.z == (float)y)
+					if (slice.transform.position.x == x + 1 && slice.transform.position.z == y)
 					{
 						return new HouseConfiguration.SliceResult
 						{
@@ -1123,7 +1123,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				{
 					if (slice.transform.eulerAngles.y > 269f && slice.transform.eulerAngles.y < 271f)
 					{
-						if (slice.transform.position.x == (float)x && slice.transform.position.z == (float)(y + 1))
+						if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
 						{
 							return new HouseConfiguration.SliceResult
 							{
@@ -1134,7 +1134,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					}
 					if (slice.transform.eulerAngles.y > 89f && slice.transform.eulerAngles.y < 91f)
 					{
-						if (slice.transform.position.x == (float)x && slice.transform.position.z == (float)y)
+						if (slice.transform.position.x == x && slice.transform.position.z == y)
 						{
 							return new HouseConfiguration.SliceResult
 							{
@@ -1149,12 +1149,12 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					if (slice.name.Contains("extPortal_K1") || slice.name.Contains("extPortal_L1")) {
 						int rotation = slice.name.Contains("extPortal_K1") ? -45 : 45;
 						if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f) {
-							if (slice.transform.position.x == (float)(x - 1) && slice.transform.position.z == (float)(y + 1)) {
+							if (slice.transform.position.x == x - 1 && slice.transform.position.z == y + 1) {
 								return new HouseConfiguration.SliceResult
 								{
 									slice = slice,
 									noflip = true,
-									rotation = (float)rotation
+									rotation = rotation
 								};
 							}
 						}
@@ -1165,7 +1165,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 							{
 								y++;
 							}
-							if (slice.transform.position.x == (float)x && slice.transform.position.z == (float)y)
+							if (slice.transform.position.x == x && slice.transform.position.z == y)
 							{
 								return new HouseConfiguration.SliceResult
 								{
@@ -1182,7 +1182,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 								{
 									y--;
 								}
-								if (slice.transform.position.x == (float)x && slice.transform.position.z == (float)(y + 1))
+								if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
 								{
 									return new HouseConfiguration.SliceResult
 									{
@@ -1210,7 +1210,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			string newline = System.Environment.NewLine;
 			RoomData.RoomTypes roomType = testRoom.RoomType;
 			UnityEngine.Vector3 screenPosition = GameLogic.Current.Camera.WorldToScreenPoint(testRoom.MidPoint);
-			UnityEngine.GUI.Label(new UnityEngine.Rect(screenPosition.x - 50f, (float)UnityEngine.Screen.height - screenPosition.y - 50f, 100f, 100f), roomType.ToString() + newline + "Stars: " + testRoom.Stars + newline + "Style: $" + testRoom.Style);
+			UnityEngine.GUI.Label(new UnityEngine.Rect(screenPosition.x - 50f, UnityEngine.Screen.height - screenPosition.y - 50f, 100f, 100f), roomType.ToString() + newline + "Stars: " + testRoom.Stars + newline + "Style: $" + testRoom.Style);
 		}
 	}
 	
