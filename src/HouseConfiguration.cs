@@ -80,43 +80,27 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	public Wall[][][] WallGrid;
 	
 	public void SetConversion(ConversionInfo.Conversions Conversion) {
-		UnityEngine.GameObject[] walls = this.WallObjects;
-		for (int i = 0; i < walls.Length; i++) {
-			UnityEngine.GameObject wall = walls[i];
+		foreach (UnityEngine.GameObject wall in this.WallObjects) {
 			wall.SetActive(Conversion==ConversionInfo.Conversions.None);
 		}
-		UnityEngine.GameObject[] floors = this.FloorObjects;
-		for (int j = 0; j < floors.Length; j++) {
-			UnityEngine.GameObject floor = floors[j];
+		foreach (UnityEngine.GameObject floor in this.FloorObjects) {
 			floor.SetActive(Conversion==ConversionInfo.Conversions.None);
 		}
-		ConversionInfo[] conversions = this.Conversions;
-		for (int k = 0; k < conversions.Length; k++) {
-			ConversionInfo conversion = conversions[k];
-			UnityEngine.GameObject[] walls2 = conversion.Walls;
-			for (int l = 0; l < walls2.Length; l++) {
-				UnityEngine.GameObject wall2 = walls2[l];
-				wall2.SetActive(Conversion==conversion.Conversion);
+		foreach (ConversionInfo conversion in this.Conversions) {
+			foreach (UnityEngine.GameObject wall in conversion.Walls) {
+				wall.SetActive(Conversion==conversion.Conversion);
 			}
-			UnityEngine.GameObject[] floors2 = conversion.Floors;
-			for (int m = 0; m < floors2.Length; m++) {
-				UnityEngine.GameObject floor2 = floors2[m];
-				floor2.SetActive(Conversion==conversion.Conversion);
+			foreach (UnityEngine.GameObject floor in conversion.Floors) {
+				floor.SetActive(Conversion==conversion.Conversion);
 			}
 		}
-		RoomData[] rooms = this.Rooms;
-		for (int n = 0; n < rooms.Length; n++) {
-			RoomData room = rooms[n];
+		foreach (RoomData room in this.Rooms) {
 			if (room.SpecialType==RoomData.SpecialTypes.None || room.SpecialType==RoomData.SpecialTypes.Hallway) {
 				room.SetEnabled(Conversion==room.ConversionType);
 			}
 		}
-		RoomData[] rooms2 = this.Rooms;
-		for (int i2 = 0; i2 < rooms2.Length; i2++) {
-			RoomData room2 = rooms2[i2];
-			Furniture[] array = room2.FurnitureList.ToArray();
-			for (int j2 = 0; j2 < array.Length; j2++) {
-				Furniture furniture = array[j2];
+		foreach (RoomData room in this.Rooms) {
+			foreach (Furniture furniture in room.FurnitureList.ToArray()) {
 				furniture.Snap(furniture.Root.GridX, furniture.Root.GridY);
 			}
 		}
@@ -127,10 +111,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	public void SetCarRoom(RoomData value) {
 		if (value==null)
 		{
-			RoomData[] rooms = this.Rooms;
-			for (int i = 0; i < rooms.Length; i++)
+			foreach (RoomData room in this.Rooms)
 			{
-				RoomData room = rooms[i];
 				if (room.GetEnabled() && room.ParkingSpaces>0)
 				{
 					value = room;
@@ -208,17 +190,13 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	public UnityEngine.GameObject[] SecondaryWallObjects;
 	
 	public void SetGridEnabled(bool enabled) {
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++) {
-			RoomData room = rooms[i];
+		foreach (RoomData room in this.Rooms) {
 			room.SetGridEnabled(enabled);
 		}
 	}
 	
 	private void Awake() {
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++) {
-			RoomData room = rooms[i];
+		foreach (RoomData room in this.Rooms) {
 			room._enabled = true;
 		}
 		HouseConfiguration.Current = this;
@@ -253,17 +231,13 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		{
 			return list;
 		}
-		using (System.Collections.Generic.IEnumerator<UnityEngine.GameObject> enumerator = parent.GetEnumerator())
+		foreach (UnityEngine.GameObject obj in parent)
 		{
-			while (enumerator.MoveNext())
+			if (obj != null)
 			{
-				UnityEngine.GameObject obj = enumerator.Current;
-				if (!(obj == null))
+				foreach (UnityEngine.Transform item in obj.transform)
 				{
-					foreach (UnityEngine.Transform item in obj.transform)
-					{
-						list.AddRange(HouseConfiguration.ExtractChildren(item.gameObject));
-					}
+					list.AddRange(HouseConfiguration.ExtractChildren(item.gameObject));
 				}
 			}
 		}
@@ -297,29 +271,25 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					continue;
 				}
 				UnityEngine.GameObject target = null;
-				using (System.Collections.Generic.IEnumerator<UnityEngine.GameObject> enumerator = roomFloorSlices.GetEnumerator())
+				foreach (UnityEngine.GameObject test in roomFloorSlices)
 				{
-					while (enumerator.MoveNext())
+					if (test.transform.position.x==i)
 					{
-						UnityEngine.GameObject test = enumerator.Current;
-						if (test.transform.position.x==i)
+						if (test.transform.position.z==j+1)
 						{
-							if (test.transform.position.z==j+1)
+							UnityEngine.Mesh meshData = test.GetComponent<UnityEngine.MeshFilter>().mesh;
+							if (meshData.vertices.Length < 4)
 							{
-								UnityEngine.Mesh meshData = test.GetComponent<UnityEngine.MeshFilter>().mesh;
-								if (meshData.vertices.Length < 4)
+								bool flag = meshData.vertices[1].x!=1f;
+								bool lastRow = j==rectangle.GridY + rectangle.Length - 1;
+								if (flag==lastRow && !test.name.Contains("tile_B"))
 								{
-									bool flag = meshData.vertices[1].x!=1f;
-									bool flag2 = j==rectangle.GridY + rectangle.Length - 1;
-									if (flag==flag2 && !test.name.Contains("tile_B"))
-									{
-										continue;
-									}
-									this.RoomGrid[i][j].Remove(rectangle);
+									continue;
 								}
-								target = test;
-								break;
+								this.RoomGrid[i][j].Remove(rectangle);
 							}
+							target = test;
+							break;
 						}
 					}
 				}
@@ -378,10 +348,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		System.Collections.Generic.List<UnityEngine.GameObject> floorSlices = HouseConfiguration.ExtractChildren(this.FloorObjects);
 		System.Collections.Generic.List<UnityEngine.GameObject> secondaryWallslices = HouseConfiguration.ExtractChildren(this.SecondaryWallObjects);
 		System.Collections.Generic.List<UnityEngine.GameObject> secondaryFloorSlices = HouseConfiguration.ExtractChildren(this.SecondaryFloorObjects);
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++)
+		foreach (RoomData room in this.Rooms)
 		{
-			RoomData room = rooms[i];
 			if (room.PurchasedAtStart)
 			{
 				room.ExtensionValue=0;
@@ -412,7 +380,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				room.SetEnabled(false);
 			}
 			UnityEngine.Color color = new UnityEngine.Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
-			foreach (RoomRectangle rectangle2 in room.Rectangles)
+			foreach (RoomRectangle rectangle in room.Rectangles)
 			{
 				if (this.DebugMode)
 				{
@@ -420,10 +388,10 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					plane.transform.position += new UnityEngine.Vector3(0.5f, 0.5f, 0f);
 					plane.renderer.material.mainTexture = this.DebugTexture;
 					plane.renderer.material.color = color;
-					UnityEngine. GameObject container = new UnityEngine.GameObject();
+					UnityEngine.GameObject container = new UnityEngine.GameObject();
 					plane.transform.parent = container.transform;
-					container.transform.localScale = new UnityEngine.Vector3(rectangle2.Width, rectangle2.Length, 0f);
-					container.transform.position = Functions.GridToWorld(new UnityEngine.Vector2(rectangle2.GridX, rectangle2.GridY));
+					container.transform.localScale = new UnityEngine.Vector3(rectangle.Width, rectangle.Length, 0f);
+					container.transform.position = Functions.GridToWorld(new UnityEngine.Vector2(rectangle.GridX, rectangle.GridY));
 					container.transform.position += new UnityEngine.Vector3(0f, 0.1f, 0f);
 					container.transform.Rotate(90f, 0f, 0f);
 					room.DebugMeshes.Add(container);
@@ -432,10 +400,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				if (room.ConversionType!=ConversionInfo.Conversions.None)
 				{
 					floorsToUse=new System.Collections.Generic.List<UnityEngine.GameObject>();
-					ConversionInfo[] conversions = this.Conversions;
-					for (int j2 = 0; j2 < conversions.Length; j2++)
+					foreach (ConversionInfo conversion in this.Conversions)
 					{
-						ConversionInfo conversion = conversions[j2];
 						if (conversion.Conversion==room.ConversionType)
 						{
 							floorsToUse.AddRange(HouseConfiguration.ExtractChildren(conversion.Floors));
@@ -444,21 +410,17 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 				}
 				else
 				{
-					this.AttachFloors(room, rectangle2, secondaryFloorSlices, true);
+					this.AttachFloors(room, rectangle, secondaryFloorSlices, true);
 				}
-				this.AttachFloors(room, rectangle2, floorsToUse, false);
+				this.AttachFloors(room, rectangle, floorsToUse, false);
 				System.Collections.Generic.List<UnityEngine.GameObject> wallstouse = new System.Collections.Generic.List<UnityEngine.GameObject>();
 				if (room.ConversionType!=ConversionInfo.Conversions.None)
 				{
-					ConversionInfo[] conversions = this.Conversions;
-					for (int j2 = 0; j2 < conversions.Length; j2++) {
-						ConversionInfo conversion = conversions[j2];
+					foreach (ConversionInfo conversion in this.Conversions) {
 						if (conversion.Conversion==room.ConversionType)
 						{
-							UnityEngine.GameObject[] walls = conversion.Walls;
-							for (int k = 0; k < walls.Length; k++)
+							foreach (UnityEngine.GameObject wall in conversion.Walls)
 							{
-								UnityEngine.GameObject wall = walls[k];
 								wallstouse.AddRange(HouseConfiguration.ExtractChildren(wall));
 							}
 						}
@@ -469,7 +431,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					if (room.SpecialType==RoomData.SpecialTypes.None || room.SpecialType==RoomData.SpecialTypes.Hallway)
 					{
 						wallstouse.AddRange(wallslices);
-						this.AttachWalls(room, rectangle2, secondaryWallslices, true);
+						this.AttachWalls(room, rectangle, secondaryWallslices, true);
 					}
 					else
 					{
@@ -479,7 +441,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 						}
 					}
 				}
-				this.AttachWalls(room, rectangle2, wallstouse, false);
+				this.AttachWalls(room, rectangle, wallstouse, false);
 			}
 			room.recalculate();
 		}
@@ -505,10 +467,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		{
 			throw new UnityEngine.UnityException("Can't find target market library, please drag '_targetMarkets' object into the scene from the prefabs folder");
 		}
-		RoomData[] rooms2 = this.Rooms;
-		for (int i = 0; i < rooms2.Length; i++)
+		foreach (RoomData room in this.Rooms)
 		{
-			RoomData room = rooms2[i];
 			if (room.Floor==null || room.Floor.Material==null)
 			{
 				room.Floor = FurnitureLibrary.FindFloorFromName("_mtl_floor_chipboard");
@@ -534,7 +494,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			}
 			foreach (FurnitureRoot furniture in this.ChallengeConfiguration.FurnitureItems)
 			{
-				if (!(furniture.Data.GameObject == null))
+				if (furniture.Data.GameObject != null)
 				{
 					FurnitureItemData found = FurnitureLibrary.Find(furniture.Data.GameObject.name);
 					if (found == null)
@@ -552,15 +512,15 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			{
 				UnityEngine.MonoBehaviour.print("Non matching number of rooms, house configuration changed?");
 			}
-			for (int i2 = 0; i2 < UnityEngine.Mathf.Min(this.ChallengeConfiguration.Rooms.Count, Rooms.Length); i2++)
+			for (int i = 0; i < UnityEngine.Mathf.Min(this.ChallengeConfiguration.Rooms.Count, Rooms.Length); i++)
 			{
-				if (this.ChallengeConfiguration.Rooms[i2].Wall != null)
+				if (this.ChallengeConfiguration.Rooms[i].Wall != null)
 				{
-					Rooms[i2].Wall = this.ChallengeConfiguration.Rooms[i2].Wall;
+					Rooms[i].Wall = this.ChallengeConfiguration.Rooms[i].Wall;
 				}
-				if (this.ChallengeConfiguration.Rooms[i2].Floor != null)
+				if (this.ChallengeConfiguration.Rooms[i].Floor != null)
 				{
-					Rooms[i2].Floor = this.ChallengeConfiguration.Rooms[i2].Floor;
+					Rooms[i].Floor = this.ChallengeConfiguration.Rooms[i].Floor;
 				}
 			}
 			this.TargetMarket = TargetMarketLibrary.Current.GetTargetMarket(this.ChallengeConfiguration.TarketMarket);
@@ -578,15 +538,11 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		if (challengeSaved)
 		{
 			UnityEngine.MonoBehaviour.print("destroying old furniture items");
-			rooms2 = this.Rooms;
-			for (int i = 0; i < rooms2.Length; i++)
+			foreach (RoomData room in this.Rooms)
 			{
-				RoomData room = rooms2[i];
-				Furniture[] array = room.FurnitureList.ToArray();
-				for (int j = 0; j < array.Length; j++)
+				foreach (Furniture furniture in room.FurnitureList.ToArray())
 				{
-					Furniture furniture2 = array[j];
-					furniture2.DestroyThis(false);
+					furniture.DestroyThis(false);
 				}
 			}
 		}
@@ -604,38 +560,23 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		int currentRoomData = 0;
 		if (this.MyFirstHomeMode)
 		{
-			roomData = DataManager.LoadHouse().Split(new char[]
-			{
-				'~'
-			});
+			roomData = DataManager.LoadHouse().Split('~');
 		}
 		else if (this.ChallengeConfiguration != null)
 		{
-			roomData = DataManager.LoadChallenge(this.ChallengeConfiguration.Title).Split(new char[]
-			{
-				'~'
-			});
+			roomData = DataManager.LoadChallenge(this.ChallengeConfiguration.Title).Split('~');
 		}
-		string[] array = roomData;
-		for (int i = 0; i < array.Length; i++)
+		foreach (string roomString in roomData)
 		{
-			string roomString = array[i];
 			if (roomString.StartsWith("car|"))
 			{
-				string[] parts = roomString.Split(new char[]
+				string[] parts = roomString.Split('|');
+				foreach (CarData car in FurnitureLibrary.Current.Cars)
 				{
-					'|'
-				});
-				System.Collections.Generic.List<CarData> cars = FurnitureLibrary.Current.Cars;
-				for (int j = 0; j < cars.Count; j++)
-				{
-					CarData car = cars[j];
 					if (car.CarID.ToString()==parts[1])
 					{
-						System.Collections.Generic.List<CarColourData> colours = car.Colours;
-						for (int k = 0; k < colours.Count; k++)
+						foreach (CarColourData colour in car.Colours)
 						{
-							CarColourData colour = colours[k];
 							if (colour.Icon.name==parts[2])
 							{
 								this.CarObject.renderer.sharedMaterial.mainTexture = colour.Icon;
@@ -652,12 +593,9 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			{
 				if (!this.MyFirstHomeMode && roomString.StartsWith("money|"))
 				{
-					string[] parts2 = roomString.Split(new char[]
-					{
-						'|'
-					});
-					GameLogic.Current.SpendingMoney = int.Parse(parts2[1]);
-					GameLogic.Current.BonusPoints = int.Parse(parts2[2]);
+					string[] parts = roomString.Split('|');
+					GameLogic.Current.SpendingMoney = int.Parse(parts[1]);
+					GameLogic.Current.BonusPoints = int.Parse(parts[2]);
 				}
 				else
 				{
@@ -682,10 +620,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			result = result + GameLogic.Current.SpendingMoney + "|";
 			result += GameLogic.Current.BonusPoints;
 		}
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++)
+		foreach (RoomData room in this.Rooms)
 		{
-			RoomData room = rooms[i];
 			result = result + "~" + room.Serialise();
 		}
 		if (this.MyFirstHomeMode)
@@ -708,7 +644,7 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 			for (int j = 0; j < this.HouseSizeY; j++)
 			{
 				testRoom = this.GetRoomAtGrid(i, j);
-				if (!(testRoom==null))
+				if (testRoom != null)
 				{
 					if (outdoor)
 					{
@@ -763,10 +699,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	}
 	
 	public void AcceptChanges() {
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++)
+		foreach (RoomData room in this.Rooms)
 		{
-			RoomData room = rooms[i];
 			room.AcceptChanges();
 		}
 		if (this.IsDirty)
@@ -783,10 +717,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	}
 	
 	public void RejectChanges() {
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++)
+		foreach (RoomData room in this.Rooms)
 		{
-			RoomData room = rooms[i];
 			room.RejectFloorChanges();
 			room.RejectWallChanges();
 			if (!room.Accepted)
@@ -901,10 +833,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		bool spawnRightCarEffect = false;
 		if (GameLogic.Current.IsCarSelected && !this.MyFirstHomeMode)
 		{
-			System.Collections.Generic.List<TargetMarketTypes> likedBy = GameLogic.Current.SelectedCar.LikedBy;
-			for (int i = 0; i < likedBy.Count; i++)
+			foreach (TargetMarketTypes carTargetMarket in GameLogic.Current.SelectedCar.LikedBy)
 			{
-				TargetMarketTypes carTargetMarket = likedBy[i];
 				if (carTargetMarket==this.TargetMarket.Type)
 				{
 					spawnRightCarEffect = true;
@@ -1004,25 +934,21 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		{
 			return null;
 		}
-		using (System.Collections.Generic.List<RoomRectangle>.Enumerator enumerator = this.RoomGrid[x][y].GetEnumerator())
+		foreach (RoomRectangle rectangle in this.RoomGrid[x][y])
 		{
-			while (enumerator.MoveNext())
+			if (!rectangle.Room.GetEnabled())
 			{
-				RoomRectangle rectangle = enumerator.Current;
-				if (!rectangle.Room.GetEnabled())
-				{
-					continue;
-				}
-				if (rectangle.Room.ParkingSpaces>0)
-				{
-					return null;
-				}
-				if (rectangle.Blocked)
-				{
-					return null;
-				}
-				return rectangle.Room;
+				continue;
 			}
+			if (rectangle.Room.ParkingSpaces>0)
+			{
+				return null;
+			}
+			if (rectangle.Blocked)
+			{
+				return null;
+			}
+			return rectangle.Room;
 		}
 		return this.OutsideRoom;
 	}
@@ -1050,44 +976,83 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 	HouseConfiguration.SliceResult FindHorizontalSlice(System.Collections.Generic.List<UnityEngine.GameObject> wallslice, int x, int y) {
 		int ox = x;
 		int oy = y;
-		using (System.Collections.Generic.List<UnityEngine.GameObject>.Enumerator enumerator = wallslice.GetEnumerator())
+		foreach (UnityEngine.GameObject slice in wallslice)
 		{
-			while (enumerator.MoveNext())
+			x = ox;
+			y = oy;
+			if (HouseConfiguration.InvalidWallSlice(slice))
 			{
-				UnityEngine.GameObject slice = enumerator.Current;
-				x = ox;
-				y = oy;
-				if (HouseConfiguration.InvalidWallSlice(slice))
+				continue;
+			}
+			if (slice.name.Contains("geo_edge_tile")) {
+				continue;
+			}
+			if (slice.transform.eulerAngles.y <= 89f || slice.transform.eulerAngles.y >= 91f)
+			{
+				if (slice.transform.eulerAngles.y > 269f && slice.transform.eulerAngles.y < 271f)
 				{
-					continue;
-				}
-				if (slice.name.Contains("geo_edge_tile")) {
-					continue;
-				}
-				if (slice.transform.eulerAngles.y <= 89f || slice.transform.eulerAngles.y >= 91f)
-				{
-					if (slice.transform.eulerAngles.y > 269f && slice.transform.eulerAngles.y < 271f)
+					if (slice.name.Contains("manualfix") && !slice.name.Contains("geo_wall_extUpperPortal_H2"))
 					{
-						if (slice.name.Contains("manualfix") && !slice.name.Contains("geo_wall_extUpperPortal_H2"))
+						x++;
+					}
+					if (slice.transform.position.x == x && slice.transform.position.z == y)
+					{
+						return new HouseConfiguration.SliceResult
 						{
-							x++;
-						}
-						if (slice.transform.position.x == x && slice.transform.position.z == y)
-						{
-							return new HouseConfiguration.SliceResult
-							{
-								slice = slice
-							};
-						}
+							slice = slice
+						};
 					}
 				}
-				else
+			}
+			else
+			{
+				if (slice.name.Contains("manualfix"))
 				{
-					if (slice.name.Contains("manualfix"))
+					x--;
+				}
+				if (slice.transform.position.x == x + 1 && slice.transform.position.z == y)
+				{
+					return new HouseConfiguration.SliceResult
 					{
-						x--;
+						slice = slice,
+						invert = true
+					};
+				}
+			}
+		}
+		return null;
+	}
+	
+	HouseConfiguration.SliceResult FindVerticalSlice(System.Collections.Generic.List<UnityEngine.GameObject> wallslice, int x, int y) {
+		int ox = x;
+		int oy = y;
+		foreach (UnityEngine.GameObject slice in wallslice)
+		{
+			x = ox;
+			y = oy;
+			if (HouseConfiguration.InvalidWallSlice(slice))
+			{
+				continue;
+			}
+			if (slice.name.Contains("geo_edge_tile")) {
+				continue;
+			}
+			if (slice.name.Contains("_end_G"))
+			{
+				if (slice.transform.eulerAngles.y > 269f && slice.transform.eulerAngles.y < 271f)
+				{
+					if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
+					{
+						return new HouseConfiguration.SliceResult
+						{
+							slice = slice,
+							invert = true
+						};
 					}
-					if (slice.transform.position.x == x + 1 && slice.transform.position.z == y)
+				}
+				if (slice.transform.eulerAngles.y > 89f && slice.transform.eulerAngles.y < 91f)
+				{
+					if (slice.transform.position.x == x && slice.transform.position.z == y)
 					{
 						return new HouseConfiguration.SliceResult
 						{
@@ -1097,43 +1062,27 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 					}
 				}
 			}
-		}
-		return null;
-	}
-	
-	HouseConfiguration.SliceResult FindVerticalSlice(System.Collections.Generic.List<UnityEngine.GameObject> wallslice, int x, int y) {
-		HouseConfiguration.SliceResult match = null;
-		int ox = x;
-		int oy = y;
-		using (System.Collections.Generic.List<UnityEngine.GameObject>.Enumerator enumerator = wallslice.GetEnumerator())
-		{
-			while (enumerator.MoveNext())
+			else
 			{
-				UnityEngine.GameObject slice = enumerator.Current;
-				x = ox;
-				y = oy;
-				if (HouseConfiguration.InvalidWallSlice(slice))
-				{
-					continue;
-				}
-				if (slice.name.Contains("geo_edge_tile")) {
-					continue;
-				}
-				if (slice.name.Contains("_end_G"))
-				{
-					if (slice.transform.eulerAngles.y > 269f && slice.transform.eulerAngles.y < 271f)
-					{
-						if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
-						{
+				if (slice.name.Contains("extPortal_K1") || slice.name.Contains("extPortal_L1")) {
+					int rotation = slice.name.Contains("extPortal_K1") ? -45 : 45;
+					if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f) {
+						if (slice.transform.position.x == x - 1 && slice.transform.position.z == y + 1) {
 							return new HouseConfiguration.SliceResult
 							{
 								slice = slice,
-								invert = true
+								noflip = true,
+								rotation = rotation
 							};
 						}
 					}
-					if (slice.transform.eulerAngles.y > 89f && slice.transform.eulerAngles.y < 91f)
+				} else {
+					if (slice.transform.eulerAngles.y > 179f && slice.transform.eulerAngles.y < 181f)
 					{
+						if (slice.name.Contains("manualfix"))
+						{
+							y++;
+						}
 						if (slice.transform.position.x == x && slice.transform.position.z == y)
 						{
 							return new HouseConfiguration.SliceResult
@@ -1143,59 +1092,27 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 							};
 						}
 					}
-				}
-				else
-				{
-					if (slice.name.Contains("extPortal_K1") || slice.name.Contains("extPortal_L1")) {
-						int rotation = slice.name.Contains("extPortal_K1") ? -45 : 45;
-						if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f) {
-							if (slice.transform.position.x == x - 1 && slice.transform.position.z == y + 1) {
-								return new HouseConfiguration.SliceResult
-								{
-									slice = slice,
-									noflip = true,
-									rotation = rotation
-								};
-							}
-						}
-					} else {
-						if (slice.transform.eulerAngles.y > 179f && slice.transform.eulerAngles.y < 181f)
+					else
+					{
+						if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f)
 						{
 							if (slice.name.Contains("manualfix"))
 							{
-								y++;
+								y--;
 							}
-							if (slice.transform.position.x == x && slice.transform.position.z == y)
+							if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
 							{
 								return new HouseConfiguration.SliceResult
 								{
-									slice = slice,
-									invert = true
+									slice = slice
 								};
-							}
-						}
-						else
-						{
-							if (slice.transform.eulerAngles.y < 1f || slice.transform.eulerAngles.y > 359f)
-							{
-								if (slice.name.Contains("manualfix"))
-								{
-									y--;
-								}
-								if (slice.transform.position.x == x && slice.transform.position.z == y + 1)
-								{
-									return new HouseConfiguration.SliceResult
-									{
-										slice = slice
-									};
-								}
 							}
 						}
 					}
 				}
 			}
 		}
-		return match;
+		return null;
 	}
 
 	public void OnGUI() {
@@ -1203,10 +1120,8 @@ public class HouseConfiguration : UnityEngine.MonoBehaviour {
 		{
 			return;
 		}
-		RoomData[] rooms = this.Rooms;
-		for (int i = 0; i < rooms.Length; i++)
+		foreach (RoomData testRoom in this.Rooms)
 		{
-			RoomData testRoom = rooms[i];
 			string newline = System.Environment.NewLine;
 			RoomData.RoomTypes roomType = testRoom.RoomType;
 			UnityEngine.Vector3 screenPosition = GameLogic.Current.Camera.WorldToScreenPoint(testRoom.MidPoint);
