@@ -327,8 +327,6 @@ public class FurnitureLibrary : MonoBehaviour
     {
         Current = this;
 
-        HashSet<string> eachItem = new HashSet<string>();
-
         foreach (var item in this.ExtensionIcons)
         {
             if(ExtensionIconsDictionary.ContainsKey(item.Type))
@@ -367,8 +365,6 @@ public class FurnitureLibrary : MonoBehaviour
                     }
 
                     item.FullName = tab.Name.Trim().ToLower() + "/" + type.Name.Trim().ToLower() + "/" + item.GameObject.name.Trim().ToLower();
-
-                    eachItem.Add(item.GameObject.name);
 
                     if(item.Cost == 0 && item.BonusPoints == 0)
                     {

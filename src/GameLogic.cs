@@ -482,7 +482,6 @@ public class GameLogic : MonoBehaviour
                     for (int i = 0; i < FurnitureLibrary.Current.Cars.Count; i++)
                     {
                         CarData car = FurnitureLibrary.Current.Cars[i];
-                        Texture texture = car.Icon;
                         buttons[i] = new ButtonInfo
                             {
                                 Name = car.Name,

@@ -125,7 +125,6 @@ public class Menu : MonoBehaviour
             house.transform.SetParent(HousePanel.transform, false);
             house.transform.localPosition = new Vector3(basePosition + index * basePosition, 100);
             index++;
-            Texture bg = houseData.Sprite;
 
             GameObject housePanel = house.transform.Find("Panel").gameObject;
             Button playButton = housePanel.transform.Find("Go Button").GetComponent<Button>();
@@ -200,7 +199,6 @@ public class Menu : MonoBehaviour
             house.transform.SetParent(HousePanel.transform, false);
             house.transform.localPosition = new Vector3(basePosition + index * basePosition, 100);
             index++;
-            Texture bg = houseData.Sprite;
 
             GameObject housePanel = house.transform.Find("Panel").gameObject;
             Button playButton = housePanel.transform.Find("Go Button").GetComponent<Button>();
