@@ -11,15 +11,15 @@ public class ModelTest : MonoBehaviour
 
     void Start()
     {
-        foreach (var type in FurnitureLibrary.Current.FurnitureTabs)
+        foreach (var tab in FurnitureLibrary.Current.FurnitureTabs)
         {
-            foreach (var item in type.Type)
+            foreach (var type in tab.Type)
             {
-                foreach (var _item in item.Items)
+                foreach (var item in type.Items)
                 {
-                    if (_item.GameObject == null)
+                    if (item.GameObject == null)
                         continue;
-                    var newItem = Instantiate(_item.GameObject, Vector3.zero, Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject;
+                    var newItem = Instantiate(item.GameObject, Vector3.zero, Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject;
                     gameobjects.Add(newItem);
                     newItem.SetActive(false);
                 }
@@ -145,10 +145,10 @@ public class ModelTest : MonoBehaviour
         }
 
         cubes = new List<GameObject>();
-        foreach (var corners in Corners)
+        foreach (var corner in Corners)
         {
             var cube = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            cube.transform.position = corners;
+            cube.transform.position = corner;
             cube.transform.localScale *= 0.1f;
             cubes.Add(cube);
             cube.SetActive(false);
@@ -160,9 +160,9 @@ public class ModelTest : MonoBehaviour
         while (true)
         {
             bool allZoomIn = true;
-            foreach (var corners in Corners)
+            foreach (var corner in Corners)
             {
-                if (!ContainsWorldPoint(corners))
+                if (!ContainsWorldPoint(corner))
                 {
                     allZoomIn = false;
                 }
@@ -202,9 +202,9 @@ public class ModelTest : MonoBehaviour
         }
         while (true)
         {
-            foreach (var corners in Corners)
+            foreach (var corner in Corners)
             {
-                if (!ContainsWorldPoint(corners))
+                if (!ContainsWorldPoint(corner))
                 {
                     camera.transform.position -= camera.transform.rotation * new Vector3(0, 0, 0.01f);
                     return;

@@ -189,16 +189,16 @@ public class RoomData
 	
 	public void Deserialise(string source)
 	{
-		string[] data1 = source.Split('|');
+		string[] parts = source.Split('|');
 		
-		foreach (string s in data1) {
-			string[] data2 = s.Split(':');
+		foreach (string s in parts) {
+			string[] fields = s.Split(':');
 			
-			if (data2.Length == 0)
+			if (fields.Length == 0)
 				continue;
-			switch (data2[0]) {
+			switch (fields[0]) {
 				case "e":
-					bool wasEnabled = bool.Parse(data2[1]);
+					bool wasEnabled = bool.Parse(fields[1]);
 
 					if (wasEnabled == true && _enabled == false) {
 						SetEnabled(true);
@@ -207,7 +207,7 @@ public class RoomData
 					break;
 				
 				case "w":
-					WallData NewWall = FurnitureLibrary.FindWallFromName(data2[1]);
+					WallData NewWall = FurnitureLibrary.FindWallFromName(fields[1]);
 					
 					if (Wall != null && Wall.Material != null && NewWall != null && NewWall.Material != null ) {
 						if (NewWall.Material.name != Wall.Material.name) {
@@ -218,7 +218,7 @@ public class RoomData
 					break;
 				
 				case "f":
-					FloorData tmpFloor = FurnitureLibrary.FindFloorFromName(data2[1]);
+					FloorData tmpFloor = FurnitureLibrary.FindFloorFromName(fields[1]);
 					
 					if (Floor != null && Floor.Material != null && tmpFloor != null && tmpFloor.Material != null ) {
 						if (tmpFloor.Material.name != Floor.Material.name) {
@@ -228,7 +228,7 @@ public class RoomData
 					}
 					break;
 				case "i":
-					Furniture.AddFurnitureItem (FurnitureLibrary.Find (data2[1]), int.Parse (data2[2]), int.Parse (data2[3]), int.Parse (data2[4]), false);
+					Furniture.AddFurnitureItem (FurnitureLibrary.Find (fields[1]), int.Parse (fields[2]), int.Parse (fields[3]), int.Parse (fields[4]), false);
 					
 					Furniture.Selected = null; 
 					break;
